@@ -1,0 +1,44 @@
+using Core;
+using UnityEngine;
+
+namespace Main
+{
+    [CreateAssetMenu(fileName = "NotificationService", menuName = "Belvevik/Ui/NotificationService")]
+    public class NotificationService : BaseScriptableObject
+    {
+        [SerializeField]
+        private Michsky.MUIP.NotificationManager warningNotificationManager;
+
+        private Ricimi.Popup currentSpinner;
+
+        /// <summary>
+        /// Shows the save warning; the currentSpinner guard only blocks while a popup is tracked.
+        /// </summary>
+        public void Open()
+        {
+            if (currentSpinner != null)
+            {
+                return;
+            }
+
+            // Needs a Canvas in a loaded scene; the warning goes under the first one found.
+            var canvas = FindAnyObjectByType<Canvas>();
+
+            var warningManager = Instantiate(warningNotificationManager, canvas.transform);
+            warningManager.Open();
+            warningManager.title = "Cannot save";
+            warningManager.description = "There is one or more object which is out of block bounds.";
+            warningManager.UpdateUI();
+        }
+
+        public void Close()
+        {
+            if (currentSpinner != null)
+            {
+                currentSpinner.Close();
+            }
+
+            currentSpinner = null;
+        }
+    }
+}

@@ -1,0 +1,72 @@
+using System.Collections;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Services.Scene
+{
+    /// <summary>
+    /// Shows a slider during scene changes. The first half tracks the unload and the second half
+    /// tracks the load.
+    /// </summary>
+    public class SceneProgress : MonoBehaviour
+    {
+        [SerializeField] 
+        private SceneLoader sceneLoader;
+
+        [SerializeField] 
+        private Slider progressSlider;
+
+        public float Progress => progressSlider.value;
+        
+        private void Awake()
+        {
+            sceneLoader.SceneChanging += SceneChanging;
+            // It subscribes before hiding itself because the handler activates this object again.
+            gameObject.SetActive(false);
+        }
+
+        private void SceneChanging(SceneDetail sceneDetail)
+        {
+            gameObject.SetActive(true);
+            // StartCoroutine needs an active object, so activation must come first.
+            StartCoroutine(LoadingProgress(sceneLoader.UnloadSceneOperation, sceneLoader.LoadSceneOperation));
+        }
+
+        private IEnumerator LoadingProgress(AsyncOperation unloadSceneOperation, AsyncOperation loadSceneOperation)
+        {
+            progressSlider.value = 0;
+
+            yield return new WaitForSeconds(0.2f);
+            
+            while (unloadSceneOperation != null && progressSlider.value < 0.5f)
+            {
+                // Unload progress maps onto 0 to 0.5. For example, 0.6 shows as 0.3.
+                progressSlider.value = unloadSceneOperation.progress / 2;
+                
+                yield return new WaitForSeconds(0.1f);
+            }
+            
+
+            
+            progressSlider.value = 0.5f;
+            if (loadSceneOperation != null && progressSlider.value < 1)
+            {
+                // Load progress maps onto 0.5 to 1. For example, 0.9 shows as 0.95.
+                progressSlider.value = 0.5f + loadSceneOperation.progress / 2;
+                yield return new WaitForSeconds(0.1f);
+            }
+
+            progressSlider.value = 1;
+            
+            yield return new WaitForSeconds(0.2f);
+            
+            // The bar stays full briefly and is then hidden until the next change.
+            gameObject.SetActive(false);
+        }
+
+        private void OnDestroy()
+        {
+            sceneLoader.SceneChanging -= SceneChanging;
+        }
+    }
+}

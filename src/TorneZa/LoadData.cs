@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace TorneZa
+{
+    /// <summary>
+    /// Holds no members.
+    /// </summary>
+    public class LoadData
+    {
+        
+    }
+}

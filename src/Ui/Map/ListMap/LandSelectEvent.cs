@@ -1,0 +1,40 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Utils.Data;
+using TMPro;
+using Ultraverse.DTO;
+using ZoneLandGenerator;
+using System;
+using City.Block;
+using Random = UnityEngine.Random;
+using UnityEngine.EventSystems;
+using Ui.LandView;
+
+namespace Ui.Map.ListMap
+{
+    [RequireComponent(typeof(Toggle))]
+    [RequireComponent(typeof(LandItem))]
+    public class LandSelectEvent : MonoBehaviour
+    {
+        private Toggle toggle;
+        private LandItem landListItem;
+        private void Start()
+        {
+            toggle = GetComponent<Toggle>();
+            landListItem = GetComponent<LandItem>();
+            toggle?.onValueChanged.AddListener(OnToggleValueChanged);
+        }
+
+        /// <summary>
+        /// Only selection is reported. Turning off sends nothing, unlike special places.
+        /// </summary>
+        private void OnToggleValueChanged(bool value)
+        {
+            if (value)
+            {
+                // Reaches the nearest ILandSelectHandler on this object or its ancestors.
+                ExecuteEvents.ExecuteHierarchy<ILandSelectHandler>(gameObject, null, (x, y) => x.OnLandSelect(landListItem.BlockDto));
+            }
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using City.Block;
+using Ultraverse.DTO;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using ZoneLandGenerator;
+using Ricimi;
+using Core;
+using Api;
+
+namespace Ui.Map.ListMap
+{
+    /// <summary>
+    /// Empty component that gives the list map prefab a type MapTypeSelect can reference.
+    /// </summary>
+    public class ListMap : MonoBehaviour
+    {
+    
+    }
+}
