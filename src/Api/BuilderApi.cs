@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Core;
 using Cysharp.Threading.Tasks;
 using Belvevik.DTO;
-using Url;
 using UnityEngine;
 
 

@@ -1,7 +1,6 @@
 using Core;
 using Cysharp.Threading.Tasks;
 using Belvevik.DTO;
-using Url;
 using UnityEngine;
 
 namespace Api

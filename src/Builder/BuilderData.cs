@@ -1,9 +1,8 @@
 using Core;
-using Ultraverse.DTO;
+using Belvevik.DTO;
 using UnityEngine;
 using City.Block;
 using City;
-using Core.Pair;
 
 namespace Builder
 {

@@ -3,18 +3,14 @@ using System.Collections.Generic;
 using System.Linq;
 using Api;
 using City.Construction;
-using City.Ui;
 using Cysharp.Threading.Tasks;
 using DTO;
 using GLTFast;
-using Network.Dto;
 using Ricimi;
 using Ui;
-using Ultraverse.DTO;
+using Belvevik.DTO;
 using UnityEngine;
 using UnityEngine.Serialization;
-using Utils;
-using City.Construction.NetWork;
 using City.Block;
 using Builder.CompleteModel;
 using City;
@@ -423,9 +419,9 @@ namespace Builder
             string uniqueId = Guid.NewGuid().ToString();
             try
             {
-                string uploadStatus = await userAssetApi.RemoveAllAndUpload(new UserAssetDto()
+                UserAssetDto uploadStatus = await userAssetApi.RemoveAllAndUpload(new UserAssetDto()
                 {
-                    AssetType = Ultraverse.Dto.AssetTypesDto.Model,
+                    AssetType = Belvevik.Dto.AssetTypesDto.Model,
                     BlockId = builderData.EditingBlockDto.Title,
                     FileName = filePickAndLoad.FileName,
                     UniqueId = uniqueId,

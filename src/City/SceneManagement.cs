@@ -8,7 +8,7 @@ using Main;
 using City.Zone;
 using RTG;
 using Builder.Gizmo;
-using Ultraverse.DTO;
+using Belvevik.DTO;
 
 namespace City
 {

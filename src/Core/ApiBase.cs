@@ -28,6 +28,10 @@ namespace Core
             return await Get<TInput>(url, headers, errorCallBack);
         }
 
+        protected UniTask<TInput> Get<TInput>(string url, List<(string,object)> parameters) => Get<TInput>(url, parameters, null);
+
+        protected UniTask<TInput> Get<TInput>(string url) => Get<TInput>(url, (Dictionary<string, string>)null);
+
         protected async UniTask<TInput> Get<TInput>(string url, Dictionary<string, string> headers, Action<string> errorCallBack = null)
         {
             using UnityWebRequest unityWebRequest = UnityWebRequest.Get(url);

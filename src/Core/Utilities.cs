@@ -11,8 +11,8 @@ namespace Core
     /// </summary>
     public static class Utilities
     {
-        public static UnityEngine.Vector3 ToUnityVector3(this Ultraverse.DTO.Vector3 vector3) => new UnityEngine.Vector3(vector3.X, vector3.Y, vector3.Z);
-        public static Ultraverse.DTO.Vector3 ToDTOVector3(this UnityEngine.Vector3 vector3) => new Ultraverse.DTO.Vector3(vector3.x, vector3.y, vector3.z);
+        public static UnityEngine.Vector3 ToUnityVector3(this Belvevik.DTO.Vector3 vector3) => new UnityEngine.Vector3(vector3.X, vector3.Y, vector3.Z);
+        public static Belvevik.DTO.Vector3 ToDTOVector3(this UnityEngine.Vector3 vector3) => new Belvevik.DTO.Vector3(vector3.x, vector3.y, vector3.z);
         /// <summary>
         /// Groups 5 and below all map to zone 1, higher groups are offset by 4: group 3 gives zone
         /// 1, group 7 gives zone 3.
@@ -160,7 +160,7 @@ namespace Core
         /// Returns null on an unreachable url, a missing parent, a failed load or an exception, and
         /// never leaves a half-built object behind.
         /// </summary>
-        public async static UniTask<GameObject> LoadModelFromUrlGLTFast(Transform parent, Ultraverse.DTO.BuildingDto building, GLTFastDeferAgent gLTFastDeferAgent)
+        public async static UniTask<GameObject> LoadModelFromUrlGLTFast(Transform parent, Belvevik.DTO.BuildingDto building, GLTFastDeferAgent gLTFastDeferAgent)
         {
             // A HEAD request checks the url is reachable before any GameObject is created.
             var modelHead = UnityEngine.Networking.UnityWebRequest.Head(building.ModelUrl);

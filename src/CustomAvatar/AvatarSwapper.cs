@@ -1,7 +1,6 @@
  using City.Zone;
  using TMPro;
  using UnityEngine;
- using Utils;
 
  namespace CustomAvatar
 {

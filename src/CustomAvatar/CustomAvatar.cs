@@ -4,7 +4,7 @@
  using Cysharp.Threading.Tasks;
  using Player;
  using UnityEngine;
- using Ultraverse.DTO;
+ using Belvevik.DTO;
  using UnityEngine.EventSystems;
 
  namespace CustomAvatar
@@ -88,7 +88,7 @@
         public void SaveAvatar()
         {
             // The menu is closed before the save finishes; the save runs without being awaited.
-            this.menuPopupManager.OpenClose(this.transform, PauseMenu.GameMenu.Avatar);
+            this.menuPopupManager.OpenClose(this.transform, Ui.PauseMenu.GameMenu.Avatar);
 
             this.playerAvatar.SaveUserAvatar(this.GetUserAvatarDto(this.playerAvatar.AvatarDetail,
                 this.avatarEquipment.CurrentAvatar)).Forget();

@@ -2,7 +2,7 @@
  using System.Linq;
  using Api;
  using Cysharp.Threading.Tasks;
- using Ultraverse.DTO;
+ using Belvevik.DTO;
  using UnityEngine;
 
  namespace CustomAvatar

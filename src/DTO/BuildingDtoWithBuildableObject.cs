@@ -1,7 +1,7 @@
  namespace DTO
 {
     using TorneZa.Objects;
-    using Ultraverse.DTO;
+    using Belvevik.DTO;
 
     [System.Serializable]
     public class BuildingDtoWithBuildableObject: BuildingDto

@@ -1,7 +1,7 @@
  namespace DTO
 {
     using UnityEngine;
-    using Ultraverse.DTO;
+    using Belvevik.DTO;
 
     /// <summary>
     /// A building record paired with the scene object created for it.

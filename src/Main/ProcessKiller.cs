@@ -5,7 +5,7 @@ namespace Main
 {
     public class ProcessKiller : MonoBehaviour
     {
-        [SerializeField] private BelvevikSignalRClient belvevikSignalRClient;
+        [SerializeField] private UltraverseSignalRClient belvevikSignalRClient;
 
         /// <summary>
         /// Async void means quitting does not wait for the connection to finish stopping.

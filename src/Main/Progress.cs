@@ -8,7 +8,6 @@
  using TMPro;
  using UnityEngine;
  using UnityEngine.UI;
- using Utils;
 
  namespace Main
 {

@@ -2,7 +2,6 @@
  using Core;
  using Cysharp.Threading.Tasks;
  using Player;
- using Utils;
 
  namespace Main
 {

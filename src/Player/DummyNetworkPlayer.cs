@@ -1,9 +1,10 @@
 using Core;
-using Ultraverse.DTO;
+using Belvevik.DTO;
 using SignalR;
 using System.Collections.Concurrent;
 using System.Linq;
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
 
 namespace Player
 {

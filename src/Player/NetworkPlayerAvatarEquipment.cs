@@ -1,6 +1,6 @@
 using Api;
 using CustomAvatar;
-using Ultraverse.DTO;
+using Belvevik.DTO;
 using System;
 using System.Linq;
 using UnityEngine;

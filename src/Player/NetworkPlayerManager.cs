@@ -1,5 +1,5 @@
 using Core;
-using Ultraverse.DTO;
+using Belvevik.DTO;
 using SignalR;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,6 +1,7 @@
-using Ultraverse.DTO;
+using Belvevik.DTO;
 using SignalR;
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
 
 namespace Player
 {

@@ -13,7 +13,7 @@ namespace Player
     {
         [SerializeField] private PlayerControllerMachine playerControllerMachine;
         [SerializeField] private AvatarEquipment avatarEquipment;
-        [SerializeField] private BelvevikSignalRClient belvevikSignalRClient;
+        [SerializeField] private UltraverseSignalRClient belvevikSignalRClient;
 
         private CancellationTokenSource cancelSending = new CancellationTokenSource();
 

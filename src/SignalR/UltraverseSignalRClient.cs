@@ -3,7 +3,7 @@ using Cysharp.Threading.Tasks;
 using UnityEngine;
 using Build;
 using Api;
-using Ultraverse.DTO;
+using Belvevik.DTO;
 using Main;
 
 namespace SignalR
@@ -18,7 +18,7 @@ namespace SignalR
         [SerializeField]
         private BuildSettings buildSettings;
         [SerializeField]
-        private UltraverseToken ultraverseToken;
+        private BelvevikToken ultraverseToken;
         [SerializeField]
         private GameSceneManager gameSceneManager;
 

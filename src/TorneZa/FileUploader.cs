@@ -5,7 +5,7 @@ using TorneZa.Objects;
 using Cysharp.Threading.Tasks;
 using Michsky.MUIP;
 using ScriptableObjects;
-using Ultraverse.DTO;
+using Belvevik.DTO;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -66,7 +66,7 @@ namespace TorneZa {
             // Upload progress is reported through the shared float variable, which any progress UI
             // can observe.
             UserAssetDto userAssetDto = await userAssetApi.RemoveAllAndUpload(new UserAssetDto {
-                    AssetType = Ultraverse.Dto.AssetTypesDto.Builder3DModel,
+                    AssetType = Belvevik.Dto.AssetTypesDto.Builder3DModel,
                     BlockId = torneZaData.EditingBlockDto.Id,
                     FileName = fileLoader.FileName,
                     UniqueId = uniqueId

@@ -1,9 +1,10 @@
 using Api;
 using Cysharp.Threading.Tasks;
-using Ultraverse.DTO;
+using Belvevik.DTO;
 using TorneZa.CameraSystem;
-using Ultraverse.Dto;
+using Belvevik.Dto;
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
 
 namespace TorneZa
 {

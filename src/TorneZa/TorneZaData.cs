@@ -1,5 +1,6 @@
 using Belvevik.DTO;
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
 using Blocks = City.Block.Blocks;
 using Utilities = Core.Utilities;
 

@@ -11,8 +11,8 @@ using RTG;
 using ScriptableObjects;
 using UnityEngine;
 using Api;
-using Ultraverse.DTO;
-using Ultraverse.Dto;
+using Belvevik.DTO;
+using Belvevik.Dto;
 
 namespace TorneZa
 {

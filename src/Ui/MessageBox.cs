@@ -21,7 +21,7 @@ namespace Ui
             gameObject.SetActive(false);
         }
 
-        public void Show(string message, int delayInSeconds)
+        public void Show(string message, int delayInSeconds = 2)
         {
             // Restores full opacity on the material and keeps its colour, so each message starts
             // fully visible.

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Rendering.VirtualTexturing;
 using UnityEngine.InputSystem.UI;
 
 namespace Builder.Gizmo

@@ -5,7 +5,7 @@ using Api;
 using Build;
 using Cysharp.Threading.Tasks;
 using Main;
-using Ultraverse.DTO;
+using Belvevik.DTO;
 using UnityEngine;
 using RTG;
 

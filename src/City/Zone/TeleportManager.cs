@@ -51,7 +51,7 @@ namespace City.Zone
             ChangeRotation(zoneDetail.SpawnRotation);
         }
 
-        public async UniTask ToBlock(Ultraverse.DTO.BlockDto blockDto)
+        public async UniTask ToBlock(Belvevik.DTO.BlockDto blockDto)
         {
             // The zone comes from the block's group, so the block's detail is looked up only once
             // its zone is loaded.

@@ -1,4 +1,4 @@
-using TorneZa.ScriptableObjects.Base;
+using ScriptableObjects.Base;
 
 namespace TorneZa.Advanced
 {

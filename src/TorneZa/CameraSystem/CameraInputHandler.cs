@@ -1,5 +1,5 @@
 using UnityEngine;
-using TorneZa.ScriptableObjects;
+using ScriptableObjects;
 using RTG;
 
 namespace TorneZa.CameraSystem

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using TorneZa.Data;
-using TorneZa.Utilities;
+using TorneZa.Utility;
 using Core;
 using UnityEngine;
 using UnityEngine.Serialization;

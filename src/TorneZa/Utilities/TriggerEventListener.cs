@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 
-namespace TorneZa.Utilities {
+namespace TorneZa.Utility {
     /// <summary>
     /// Forwards this object's trigger callbacks as C# events. The object needs a trigger collider,
     /// or a rigidbody on one side, for these to fire.

@@ -16,7 +16,7 @@ namespace Ui.Chat
     /// </summary>
     public class Chatbox : MonoBehaviour
     {
-        [SerializeField] private BelvevikSignalRClient belvevikSignalRClient;
+        [SerializeField] private UltraverseSignalRClient belvevikSignalRClient;
         [SerializeField] private MenuPopupManager menuPopupManager;
         [SerializeField] private PlayerControllerInputData playerControllerInputData;
         [SerializeField] private InputAction chatSubmitInput;

@@ -1,9 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Utils.Data;
 using TMPro;
-using Ultraverse.DTO;
-using ZoneLandGenerator;
+using Belvevik.DTO;
 using System;
 using City.Block;
 using Random = UnityEngine.Random;

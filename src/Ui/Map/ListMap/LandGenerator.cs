@@ -8,7 +8,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using ZoneLandGenerator;
 
 namespace Ui.Map.ListMap
 {
@@ -62,7 +61,7 @@ namespace Ui.Map.ListMap
             }
         }
 
-        public void AddLandItem(Ultraverse.DTO.BlockDto blockDto)
+        public void AddLandItem(Belvevik.DTO.BlockDto blockDto)
         {
             var landItem = Instantiate(landItemPrefab, contentParent);
             // A plot with no building count gets null, which LandItem shows as 0 %.

@@ -1,9 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Utils.Data;
 using TMPro;
-using Ultraverse.DTO;
-using ZoneLandGenerator;
+using Belvevik.DTO;
 using UnityEngine.EventSystems;
 using City.Block;
 using Core;
@@ -24,7 +22,7 @@ namespace Ui.Map.ListMap
         [SerializeField] private TextMeshProUGUI fillPercentLabel;
         public BlockDto BlockDto { get; private set; }
 
-        public void Fill(BlockDto blockDto, Ultraverse.DTO.BuildingCountDto buildingCountDto)
+        public void Fill(BlockDto blockDto, Belvevik.DTO.BuildingCountDto buildingCountDto)
         {
             BlockDto = blockDto;
             // The GameObject is renamed to the plot title so rows are identifiable in the

@@ -1,9 +1,8 @@
 using City.Block;
-using Ultraverse.DTO;
+using Belvevik.DTO;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using ZoneLandGenerator;
 using Ricimi;
 using Core;
 using Api;

@@ -1,4 +1,3 @@
-using ZoneLandGenerator;
 using City.Block;
 using Core;
 using UnityEngine;

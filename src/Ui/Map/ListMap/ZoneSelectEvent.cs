@@ -1,4 +1,3 @@
-using ZoneLandGenerator;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;

@@ -1,0 +1,10 @@
+namespace Builder.Gizmo
+{
+    public enum GizmoTypes
+    {
+        Hand,
+        Movement,
+        Rotation,
+        Scale
+    }
+}

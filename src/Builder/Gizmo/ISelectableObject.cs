@@ -1,0 +1,9 @@
+using UnityEngine.EventSystems;
+
+namespace Builder.Gizmo
+{
+    public interface ISelectableObject : IEventSystemHandler
+    {
+        void OnObjectSelected(SelectableObject selectableObject);
+    }
+}

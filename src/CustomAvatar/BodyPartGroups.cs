@@ -1,0 +1,11 @@
+namespace CustomAvatar
+{
+    public enum BodyPartGroups
+    {
+        All,
+        Head,
+        BodyTop,
+        BodyBottom,
+        Accessory
+    }
+}

@@ -1,0 +1,8 @@
+namespace Belvevik.Dto
+{
+    public enum AssetTypesDto
+    {
+        Model,
+        Builder3DModel
+    }
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// One entry of Dialog.Questions; nothing reads its content yet.
+/// </summary>
+[System.Serializable]
+public class Question
+{
+}

@@ -1,0 +1,9 @@
+namespace TorneZa.Advanced
+{
+    public enum AdvanceModeActionType
+    {
+        Move,
+        Rotate,
+        Scale
+    }
+}

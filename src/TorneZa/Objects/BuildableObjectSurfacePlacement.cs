@@ -1,0 +1,8 @@
+namespace TorneZa.Objects
+{
+    public enum BuildableObjectSurfacePlacement
+    {
+        Ground,
+        Wall
+    }
+}
