@@ -1,0 +1,36 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using Example;
+using Microsoft.AspNetCore.Builder;
+using StandIn;
+
+namespace Tests
+{
+    /// <summary>
+    /// A test with the server stand-in running in-process on a free port and the program's assets
+    /// made as the example makes them, pointing at it.
+    /// </summary>
+    public abstract class CityTest : WorldTest, IDisposable
+    {
+        protected readonly WebApplication Server;
+        protected readonly string Root;
+        protected readonly CityWorld World;
+
+        protected CityTest()
+        {
+            // Started off the frame thread: the frame context is only pumped by frames.
+            Server = Task.Run(() => global::Server.ServerApp.StartAsync("http://127.0.0.1:0")).Result;
+            Root = Server.Urls.First();
+            World = CityWorld.CreateAssets(Root);
+        }
+
+        protected global::Server.Store Store => global::Server.ServerApp.Store(Server);
+
+        public void Dispose()
+        {
+            Host.Reset();
+            Task.Run(() => Server.StopAsync()).Wait();
+        }
+    }
+}
