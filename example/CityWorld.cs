@@ -27,7 +27,7 @@ namespace Example
     /// The host's part, as the engine's editor would hold it: the assets, the start-up scene and
     /// the scenes the program loads by name, made in code. The example and the tests both use it.
     /// </summary>
-    public sealed class CityWorld
+    public sealed partial class CityWorld
     {
         public BuildSettings BuildSettings;
         public BelvevikToken Token;
