@@ -390,6 +390,7 @@ namespace TorneZa
 
         private void CallHandleCollisionState(bool value)
         {
+            HandleCollisionState(value).Forget();
         }
     }
 }
