@@ -122,7 +122,7 @@ namespace Example
             Host.RegisterScene("Startup", BuildStartup);
             Host.RegisterScene("GangnamCity", BuildCity);
             foreach (ZoneDetail zone in ZoneDetailPack.ZoneDetails) Host.RegisterScene("Zone" + zone.Id, () => BuildZone(zone.Id));
-            Host.RegisterScene("TorneZa", () => new GameObject("TorneZa"));
+            RegisterTorneZa();
             Host.StartScene("Startup");
         }
 
