@@ -278,5 +278,167 @@ namespace Tests
             Assert.Equal(!valid, World.IsBuilding.Value);
             if (pack == 1 && valid) Assert.Equal(180f, piece.transform.eulerAngles.y, 3);
         }
+
+        [Fact]
+        public void AnOverlapIsRefusedWhileCollisionIsOnAndNearSnapPointsSnap()
+        {
+            OpenEditor();
+            Vector3 at = Centre + new Vector3(2f, 0f, 2f);
+            BuildableObject first = Place(at);
+            BuildableObject second = Pick(0);
+            Point(at + new Vector3(0.3f, 0f, 0f));
+            Assert.True(Invalid(second));
+            Click();
+            Assert.True(World.IsBuilding.Value);
+
+            Point(at + new Vector3(1.9f, 0f, 0f));
+            Near(at + new Vector3(1.9f, 0f, 0f), second.transform.position);
+            Point(at + new Vector3(1.4f, 0f, 0f));
+            Near(at + new Vector3(1.1f, 0f, 0f), second.transform.position);
+            Assert.False(Invalid(second));
+            Click();
+            Assert.False(World.IsBuilding.Value);
+            Assert.False(first.transform.Find("SnapPoint").gameObject.activeSelf);
+
+            Host.ClickButton(Editor.CollisionSwitch);
+            BuildableObject third = Pick(0);
+            Point(at);
+            Assert.False(Invalid(third));
+            Click();
+            Assert.Equal(3, World.ObjectsInScene.Models.Count);
+        }
+
+        [Fact]
+        public void CancelDestroysANewObjectAndPutsAnExistingOneBack()
+        {
+            OpenEditor();
+            Vector3 at = Centre + new Vector3(-2f, 0f, 2f);
+            BuildableObject box = Place(at);
+            BuildableObject fresh = Pick(0);
+            Point(Centre);
+            Host.ClickButton(Editor.Cancel);
+            Host.Frame();
+            Assert.True(fresh == null);
+            Assert.False(World.IsBuilding.Value);
+            Assert.False(Editor.Cancel.gameObject.activeSelf);
+
+            Select(box);
+            ClickMenu("placeAgainButton");
+            Assert.True(World.IsPlacingExistingObject.Value && World.IsBuilding.Value);
+            Point(Centre + new Vector3(5f, 0f, 5f));
+            Near(Centre + new Vector3(5f, 0f, 5f), box.transform.position);
+            Host.Press(Keyboard.current.escapeKey);
+            Host.Frame();
+            Host.Release(Keyboard.current.escapeKey);
+            Host.Frame();
+            Near(at, box.transform.position);
+            Assert.False(World.IsBuilding.Value);
+            Assert.Same(box, World.ObjectsInScene.Models.Single().BuildableObject);
+        }
+
+        [Fact]
+        public void AClickSelectsAPlacedObjectWithItsMenuOnScreenAndAnotherClickOrAMoveKeyDropsIt()
+        {
+            OpenEditor();
+            Ray left = Editor.Camera.ScreenPointToRay(new Vector3(30f, 400f));
+            BuildableObject box = Place(left.GetPoint(-left.origin.y / left.direction.y));
+            int selected = LayerMask.NameToLayer("BuilderSelectedModel");
+            Renderer body = box.GetComponentInChildren<Renderer>();
+            Select(box);
+            Assert.Equal(selected, body.gameObject.layer);
+            RectTransform menu = (RectTransform)Editor.Menus.GetComponentInChildren<TorneZa.UI.ContextMenu>().transform;
+            Assert.Equal(100f, menu.position.x, 3);
+            Assert.False(Host.ClickButton(Editor.PackButtons.GetChild(0).GetComponent<Button>()));
+
+            Point(Centre);
+            Click();
+            Assert.NotEqual(selected, body.gameObject.layer);
+            Assert.Null(Editor.Menus.GetComponentInChildren<TorneZa.UI.ContextMenu>());
+            Select(box);
+            Host.Press(Keyboard.current.wKey);
+            Host.Frame();
+            Host.Release(Keyboard.current.wKey);
+            Assert.NotEqual(selected, body.gameObject.layer);
+
+            Host.SetPointerOverUI(true);
+            Select(box);
+            Host.SetPointerOverUI(false);
+            Assert.NotEqual(selected, body.gameObject.layer);
+            Pick(0);
+            Select(box);
+            Assert.NotEqual(selected, body.gameObject.layer);
+        }
+
+        [Fact]
+        public void TheMenuDeletesTheSelectedObjectOrPlacesItAgain()
+        {
+            OpenEditor();
+            BuildableObject kept = Place(Centre + new Vector3(-3f, 0f, 0f));
+            BuildableObject deleted = Place(Centre + new Vector3(3f, 0f, 0f));
+            Select(deleted);
+            ClickMenu("deleteButton");
+            Host.Frame();
+            Assert.True(deleted == null);
+            Assert.Null(Editor.Menus.GetComponentInChildren<TorneZa.UI.ContextMenu>());
+            Assert.Same(kept, World.ObjectsInScene.Models.Single().BuildableObject);
+
+            Select(kept);
+            ClickMenu("placeAgainButton");
+            Point(Centre + new Vector3(0f, 0f, 6f));
+            Click();
+            Near(Centre + new Vector3(0f, 0f, 6f), kept.transform.position);
+            Assert.False(World.IsBuilding.Value);
+        }
+
+        [Theory]
+        [InlineData("advancedMoveButton", 2f, 0f, 1f)]
+        [InlineData("advancedRotateButton", 0f, 30f, 0f)]
+        [InlineData("advancedScaleButton", 1f, 0f, 0f)]
+        public void AGizmoChangeIsKeptOnConfirmAndUndoneOnCancel(string button, float x, float y, float z)
+        {
+            OpenEditor();
+            BuildableObject box = Place(Centre);
+            foreach (Button end in new[] { Editor.Confirm, Editor.Cancel })
+            {
+                Select(box);
+                (Vector3 position, Quaternion rotation, Vector3 scale) before = (box.transform.position, box.transform.rotation, box.transform.localScale);
+                ClickMenu(button);
+                Host.Frame();
+                Assert.True(Editor.Confirm.gameObject.activeSelf && Editor.Cancel.gameObject.activeSelf);
+                Assert.Null(Editor.Menus.GetComponentInChildren<TorneZa.UI.ContextMenu>());
+                Assert.True(MonoSingleton<RTFocusCamera>.Get.Settings.CanProcessInput);
+                Assert.True(Host.DragGizmo(Host.EngineGizmos.Single(), new Vector3(x, y, z)));
+                (Vector3 position, Quaternion rotation, Vector3 scale) dragged = (box.transform.position, box.transform.rotation, box.transform.localScale);
+                Assert.NotEqual(before, dragged);
+
+                Host.ClickButton(end);
+                Host.Frame();
+                Assert.Empty(Host.EngineGizmos);
+                Assert.False(World.IsAdvancedModeActive.Value || World.IsBuilding.Value);
+                Assert.Equal(end == Editor.Confirm ? dragged : before, (box.transform.position, box.transform.rotation, box.transform.localScale));
+                Assert.NotEqual(LayerMask.NameToLayer("BuilderSelectedModel"), box.GetComponentInChildren<Renderer>().gameObject.layer);
+            }
+        }
+
+        [Fact]
+        public void TheCollisionSwitchRechecksTheLoadedObjectsAndMarksTheOverlappingOnes()
+        {
+            global::Server.BuildingDto Box(float x) => new global::Server.BuildingDto("box", "basic", null, null, new global::Server.Vector3(Centre.x + x, 0f, Centre.z),
+                new global::Server.Vector3(0f, 0f, 0f), new global::Server.Vector3(1f, 1f, 1f));
+            Store.SaveConstruction(new global::Server.ConstructionDto(BlockId, new List<global::Server.BuildingDto> { Box(0f), Box(0.5f), Box(5f) }));
+            OpenEditor();
+            BuildableObject[] loaded = World.ObjectsInScene.Models.Select(m => m.BuildableObject).ToArray();
+            Assert.Equal(3, loaded.Length);
+            Assert.All(loaded, piece => Assert.Equal(Editor.LoadedModels, piece.transform.parent));
+            Assert.DoesNotContain(loaded, Invalid);
+
+            Host.ClickButton(Editor.CollisionSwitch);
+            Host.Frames(6);
+            Host.ClickButton(Editor.CollisionSwitch);
+            Host.Frames(6);
+            Assert.True(World.IsCollisionEnabled.Value);
+            Assert.Equal(new[] { true, true, false }, loaded.Select(Invalid));
+            Assert.DoesNotContain(loaded.SelectMany(p => p.GetComponentsInChildren<BoxCollider>()), c => c.isTrigger);
+        }
     }
 }
