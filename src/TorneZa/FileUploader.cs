@@ -81,8 +81,7 @@ namespace TorneZa {
                 notification.description = "Upload file failed. please try again latter.";
                 notification.UpdateUI();
             } else {
-                objectsInScene.AddUploadedModel(fileLoader.Model.GetComponent<BuildableObject>(), fileLoader.Model,
-                    userAssetDto);
+                objectsInScene.UploadedModels[fileLoader.Model.GetComponent<BuildableObject>()].UploadedModelDto = userAssetDto;
             }
 
             showLoadingPopup.SetValue(false);
