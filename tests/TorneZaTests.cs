@@ -440,5 +440,61 @@ namespace Tests
             Assert.Equal(new[] { true, true, false }, loaded.Select(Invalid));
             Assert.DoesNotContain(loaded.SelectMany(p => p.GetComponentsInChildren<BoxCollider>()), c => c.isTrigger);
         }
+
+        [Fact]
+        public void FileLoaderLoadsAPickedGlbAsTheOneUploadedModelOfTheBlock()
+        {
+            OpenEditor();
+            LoadFile(Glb("first.glb"));
+            GameObject first = Editor.FileLoader.Model;
+            Assert.Same(Editor.LoadedModels, first.transform.parent);
+            Near(Centre, first.transform.position);
+            Assert.True(first.GetComponent<Rigidbody>().isKinematic);
+            Assert.NotNull(first.GetComponent<BoxCollider>());
+            Assert.NotNull(first.GetComponentInChildren<MeshFilter>().sharedMesh);
+            Assert.Null(World.ObjectsInScene.UploadedModels[first.GetComponent<BuildableObject>()].UploadedModelDto);
+            Assert.Equal("first.glb", Editor.FileLoader.FileName);
+
+            LoadFile(Glb("second.glb"));
+            Host.Frame();
+            Assert.True(first == null);
+            Assert.Equal(Editor.FileLoader.Model, World.ObjectsInScene.UploadedModels.Values.Single().ModelObject);
+            Assert.Equal("second.glb", Editor.FileLoader.FileName);
+        }
+
+        [Theory]
+        [InlineData(null, "Select a file")]
+        [InlineData("large.glb", "File size limit")]
+        [InlineData("model.bin", "File size limit")]
+        public void TheUploaderRefusesNoFileALargeOneOrOneNotGlb(string file, string title)
+        {
+            OpenEditor(("UserAsset", "TotalModelSize", "1"));
+            if (file != null) LoadFile(Glb(file, file.StartsWith("large") ? 3000 : 4));
+            Host.ClickButton(Editor.Upload);
+            Host.Frames(5);
+            Assert.True(Editor.Notification.gameObject.activeSelf);
+            Assert.Equal(title, Editor.Notification.title);
+            Assert.Empty(Store.Assets(Wallet, new[] { BlockId }));
+        }
+
+        [Fact]
+        public void TheUploaderSendsTheModelInChunksWithProgress()
+        {
+            OpenEditor();
+            LoadFile(Glb("model.glb", 600000));
+            var progress = new List<float>();
+            World.UploadProgress.OnValueChanged += progress.Add;
+            Host.ClickButton(Editor.Upload);
+            Host.RunUntil(() => World.ObjectsInScene.UploadedModels.Values.Single().UploadedModelDto != null);
+            Host.Frame();
+
+            global::Server.UserAssetDto stored = Store.Assets(Wallet, new[] { BlockId }).Single();
+            Assert.Equal("model.glb", stored.FileName);
+            Assert.Equal(File.ReadAllBytes(Path.Combine(folder, "model.glb")), Store.FileBytes(stored.UniqueId, "model.glb"));
+            Assert.Equal(stored.UniqueId, World.ObjectsInScene.UploadedModels.Values.Single().UploadedModelDto.UniqueId);
+            Assert.Equal(new[] { 0f, 0.5f }, progress);
+            Assert.Null(Editor.Menus.GetComponentInChildren<Popup>());
+            Assert.False(Editor.Notification.gameObject.activeSelf);
+        }
     }
 }
