@@ -119,14 +119,14 @@ namespace Example
         }
 
         /// <summary>The ground of a block group: its floor, a wall, a steep ramp, the block's bounds
-        /// (size only, no collisions) and the boundary around it.</summary>
+        /// (from just under the floor, size only, no collisions) and the boundary around it.</summary>
         private object GroundGroup(int group)
         {
             GameObject ground = Host.Prefab("Ground" + group, root =>
             {
                 BoxCollider bounds = root.AddComponent<BoxCollider>();
-                bounds.center = new Vector3(0f, 10f, 0f);
-                bounds.size = new Vector3(30f, 20f, 30f);
+                bounds.center = new Vector3(0f, 9.5f, 0f);
+                bounds.size = new Vector3(30f, 21f, 30f);
                 bounds.enabled = false;
                 Host.Set(root.AddComponent<TorneZaBlockDetail>(), "BuilderCollider", bounds);
                 Surface(root.transform, "Floor", BuildableObjectSurfacePlacement.Ground, new Vector3(0f, -0.5f, 0f), new Vector3(40f, 1f, 40f), 0f);

@@ -203,7 +203,7 @@ namespace Tests
             Near(new Vector3(start.x, 1f, start.z), Editor.Camera.transform.position);
             Editor.Camera.transform.position = new Vector3(500f, 500f, -500f);
             Host.Frame();
-            Near(start + new Vector3(85.8f, 26f, -85.8f), Editor.Camera.transform.position);
+            Near(start + new Vector3(85.8f, 27.3f, -85.8f), Editor.Camera.transform.position);
         }
 
         [Fact]
@@ -495,6 +495,53 @@ namespace Tests
             Assert.Equal(new[] { 0f, 0.5f }, progress);
             Assert.Null(Editor.Menus.GetComponentInChildren<Popup>());
             Assert.False(Editor.Notification.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void SaveRefusesTooManyObjectsAndObjectsOutOfTheBlock()
+        {
+            OpenEditor(("Construction", "MaxBuildingLimit", "1"));
+            Place(Centre + new Vector3(-3f, 0f, 0f));
+            BuildableObject moved = Place(Centre + new Vector3(3f, 0f, 0f));
+            Host.ClickButton(Editor.Save);
+            Host.Frames(5);
+            Assert.Equal("you exceed building count limit. 2/1.5", Editor.Notification.description);
+
+            Select(moved);
+            ClickMenu("advancedMoveButton");
+            Host.DragGizmo(Host.EngineGizmos.Single(), new Vector3(100f, 0f, 0f));
+            Host.ClickButton(Editor.Confirm);
+            Host.ClickButton(Editor.Save);
+            Host.Frames(5);
+            Assert.Equal("There is one or more object which is out of block bounds.", Editor.Notification.description);
+            Assert.Equal("TorneZa", SceneManager.GetActiveScene().name);
+            Assert.Null(Store.GetConstruction(BlockId));
+        }
+
+        [Fact]
+        public void SaveUploadsThePendingModelSavesTheConstructionAndTheCityAndTheEditorShowIt()
+        {
+            OpenEditor();
+            Vector3 at = Centre + new Vector3(2f, 0f, -3f);
+            Place(at);
+            LoadFile(Glb("house.glb"));
+            Host.ClickButton(Editor.Save);
+            Host.RunUntil(() => SceneManager.GetSceneByName("Zone1").isLoaded && !World.Progress.gameObject.activeSelf);
+
+            string uniqueId = Store.Assets(Wallet, new[] { BlockId }).Single().UniqueId;
+            List<global::Server.BuildingDto> saved = Store.GetConstruction(BlockId).Buildings;
+            Assert.Equal(("box", "basic", null), (saved[0].ModelId, saved[0].PackageId, saved[0].ModelUniqueId));
+            Near(at, new Vector3(saved[0].Position.X, saved[0].Position.Y, saved[0].Position.Z));
+            Assert.Equal((null, null, uniqueId), (saved[1].ModelId, saved[1].PackageId, saved[1].ModelUniqueId));
+            Transform viewer = UnityEngine.Object.FindObjectsOfType<BlockDetail>().Single(b => b.BlockId == BlockId).ConstructionViewer.transform;
+            viewer.GetComponent<City.Construction.ConstructionViewer>().Reload().Forget();
+            Host.RunUntil(() => viewer.childCount == 2 && viewer.GetComponentInChildren<MeshFilter>() != null);
+
+            OpenFromTheLandList();
+            Host.RunUntil(() => World.ObjectsInScene.UploadedModels.Count == 1);
+            Near(at, World.ObjectsInScene.Models.Single().BuildableObject.transform.position);
+            Assert.Equal(uniqueId, World.ObjectsInScene.UploadedModels.Values.Single().UploadedModelDto.UniqueId);
+            Assert.NotNull(World.ObjectsInScene.UploadedModels.Values.Single().ModelObject.GetComponentInChildren<MeshFilter>());
         }
     }
 }
