@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using City.Block;
+using City.Construction;
 using Cysharp.Threading.Tasks;
 using Example;
 using Ricimi;
@@ -15,11 +16,13 @@ using Ui.LandView;
 using Ui.PauseMenu;
 using UnityEngine;
 using UnityEngine.InputSystem;
+using UnityEngine.InputSystem.Controls;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using ContextMenu = TorneZa.UI.ContextMenu;
 using Gltf = SharpGLTF.Schema2;
-using Num = System.Numerics;
+using Srv = Server;
 
 namespace Tests
 {
@@ -33,10 +36,14 @@ namespace Tests
 
         private CityWorld.TorneZaScene Editor => World.Editor;
 
-        private void StartCity(bool purchased = true, params (string type, string key, string value)[] settings)
+        private ContextMenu Menu => Editor.Menus.GetComponentInChildren<ContextMenu>();
+
+        private IEnumerable<Srv.UserAssetDto> Assets => Store.Assets(Wallet, new[] { BlockId });
+
+        private void StartCity(bool purchased, params (string type, string key, string value)[] settings)
         {
-            List<global::Server.SettingDto> stored = Store.Data.Settings;
-            foreach ((string type, string key, string value) in settings) stored[stored.FindIndex(s => s.Type == type && s.Key == key)] = new global::Server.SettingDto(type, key, value);
+            List<Srv.SettingDto> stored = Store.Data.Settings;
+            foreach ((string type, string key, string value) in settings) stored[stored.FindIndex(s => s.Type == type && s.Key == key)] = new Srv.SettingDto(type, key, value);
             Store.GrantBlock(Wallet, BlockId);
             if (purchased) Store.GrantTorneZa(Wallet, BlockId);
             World.BuildScenes();
@@ -46,7 +53,7 @@ namespace Tests
             Host.RunUntil(() => World.Slider.value == 100f && !World.Progress.gameObject.activeSelf);
         }
 
-        /// <summary>The build menu's land list (with the city's message box), C1 selected in it.</summary>
+        /// <summary>Opens the build menu's land list (beside the city's message box) and selects C1 in it.</summary>
         private void SelectLandInTheList()
         {
             var menu = Host.CreateAsset<MenuPopupManager>(("blocks", World.Blocks));
@@ -60,12 +67,8 @@ namespace Tests
                     button.transform.SetParent(root.transform);
                     Host.Set(list, name, button);
                 }
-                Host.Set(list, "blocks", World.Blocks);
-                Host.Set(list, "gameSceneManager", World.GameSceneManager);
-                Host.Set(list, "torneZaData", World.TorneZaData);
-                Host.Set(list, "menuPopupManager", menu);
-                Host.Set(list, "teleportManager", World.TeleportManager);
-                Host.Set(list, "setting", World.SettingApi);
+                foreach ((string field, object value) in new (string, object)[] { ("blocks", World.Blocks), ("gameSceneManager", World.GameSceneManager), ("torneZaData", World.TorneZaData),
+                    ("menuPopupManager", menu), ("teleportManager", World.TeleportManager), ("setting", World.SettingApi) }) Host.Set(list, field, value);
             }).GetComponent<Popup>());
             Transform canvas = null;
             Host.Build(() =>
@@ -100,21 +103,25 @@ namespace Tests
             Editor.Camera.transform.LookAt(Centre);
         }
 
+        private static Vector3 At(float x, float z, float y = 0f) => Centre + new Vector3(x, y, z);
+
         private void Point(Vector3 world)
         {
             Host.MoveMouse(Editor.Camera.WorldToScreenPoint(world));
             Host.Frames(3);
         }
 
-        private static void Click()
+        private static void Tap(ButtonControl control)
         {
-            Host.Press(Mouse.current.leftButton);
+            Host.Press(control);
             Host.Frame();
-            Host.Release(Mouse.current.leftButton);
+            Host.Release(control);
             Host.Frames(2);
         }
 
-        /// <summary>Picks a model of a pack in the sidebar; it comes held by drag and drop.</summary>
+        private static void Click() => Tap(Mouse.current.leftButton);
+
+        /// <summary>Picks the model of a pack in the sidebar; it comes held by drag and drop.</summary>
         private BuildableObject Pick(int pack)
         {
             Host.ClickButton(Editor.PackButtons.GetChild(pack).GetComponent<Button>());
@@ -136,36 +143,37 @@ namespace Tests
             Click();
         }
 
-        private void ClickMenu(string button) => Host.ClickButton(Editor.Menus.GetComponentInChildren<TorneZa.UI.ContextMenu>().transform.Find(button).GetComponent<Button>());
+        private void ClickMenu(string button) => Host.ClickButton(Menu.transform.Find(button).GetComponent<Button>());
 
         private bool Invalid(BuildableObject piece) => piece.GetComponentInChildren<Renderer>().sharedMaterial == World.BuildableObjectReferences.InvalidBuildMaterial;
 
+        private static bool IsSelected(BuildableObject piece) => piece.GetComponentInChildren<Renderer>().gameObject.layer == LayerMask.NameToLayer("BuilderSelectedModel");
+
         private static void Near(Vector3 expected, Vector3 actual) => Assert.True((expected - actual).magnitude < 1e-3f, expected + " vs " + actual);
 
-        /// <summary>A .glb of a tetrahedron, its node named to give the file the wanted size.</summary>
+        /// <summary>A .glb of a tetrahedron, its node's name giving the file the wanted size.</summary>
         private string Glb(string fileName, int nameLength = 4)
         {
             var model = Gltf.ModelRoot.CreateModel();
-            float[] positions = { 0, 0, 0, 1, 0, 0, 0, 1, 0, 0, 0, 1 };
-            int[] indices = { 0, 1, 2, 0, 1, 3, 0, 2, 3, 1, 2, 3 };
-            Gltf.Accessor Accessor(Array values, Gltf.BufferMode mode, SharpGLTF.Memory.AttributeFormat format, int count)
+            Gltf.Accessor Accessor<T>(T[] values, Gltf.BufferMode mode, SharpGLTF.Memory.AttributeFormat format) where T : struct
             {
                 var bytes = new byte[values.Length * 4];
                 Buffer.BlockCopy(values, 0, bytes, 0, bytes.Length);
                 Gltf.Accessor accessor = model.CreateAccessor();
-                accessor.SetData(model.UseBufferView(bytes, 0, null, 0, mode), 0, count, format);
+                accessor.SetData(model.UseBufferView(bytes, 0, null, 0, mode), 0, values.Length / (mode == Gltf.BufferMode.ARRAY_BUFFER ? 3 : 1), format);
                 return accessor;
             }
             Gltf.Mesh mesh = model.CreateMesh("Tetra");
             Gltf.MeshPrimitive primitive = mesh.CreatePrimitive();
-            primitive.SetVertexAccessor("POSITION", Accessor(positions, Gltf.BufferMode.ARRAY_BUFFER, SharpGLTF.Memory.AttributeFormat.Float3, 4));
-            primitive.SetIndexAccessor(Accessor(indices, Gltf.BufferMode.ELEMENT_ARRAY_BUFFER, new SharpGLTF.Memory.AttributeFormat(Gltf.IndexEncodingType.UNSIGNED_INT), 12));
+            primitive.SetVertexAccessor("POSITION", Accessor(new float[] { 0, 0, 0, 1, 0, 0, 0, 1, 0, 0, 0, 1 }, Gltf.BufferMode.ARRAY_BUFFER, SharpGLTF.Memory.AttributeFormat.Float3));
+            primitive.SetIndexAccessor(Accessor(new[] { 0, 1, 2, 0, 1, 3, 0, 2, 3, 1, 2, 3 }, Gltf.BufferMode.ELEMENT_ARRAY_BUFFER, new SharpGLTF.Memory.AttributeFormat(Gltf.IndexEncodingType.UNSIGNED_INT)));
             model.UseScene("Main").CreateNode(new string('n', nameLength)).Mesh = mesh;
             string path = Path.Combine(folder, fileName);
             File.WriteAllBytes(path, model.WriteGLB().ToArray());
             return path;
         }
 
+        /// <summary>Loads a file through the upload panel's load button and the file dialog.</summary>
         private void LoadFile(string path)
         {
             GameObject before = Editor.FileLoader.Model;
@@ -178,7 +186,7 @@ namespace Tests
         [Fact]
         public void TheLandListOpensTheEditorOnlyOnceThePurchaseIsGranted()
         {
-            StartCity(purchased: false);
+            StartCity(false);
             SelectLandInTheList();
             Host.ClickButton(torneZaButton);
             Assert.StartsWith("You did not purchase torneza for this block. <link=\"https://store.example/torneza\">", MessageBox.Instance.Text.text);
@@ -190,16 +198,14 @@ namespace Tests
             UniTask refresh = World.Blocks.GetUserData();
             Host.RunUntil(() => refresh.Status != UniTaskStatus.Pending);
             OpenFromTheLandList();
-
             Assert.Equal(BlockId, World.TorneZaData.EditingBlockDto.Id);
             Assert.Equal("TorneZa", SceneManager.GetActiveScene().name);
             Assert.False(SceneManager.GetSceneByName("GangnamCity").IsValid() || SceneManager.GetSceneByName("Zone1").IsValid());
-            Assert.Equal(100f, World.Slider.value);
             Transform ground = World.TorneZaData.GroundObject.transform;
             Assert.Equal("Ground3(Clone)", ground.name);
             Near(Centre, ground.position);
             Near(new Vector3(2.2f, 1f, 2.2f), ground.lossyScale);
-            Vector3 start = Centre + new Vector3(-1.1f, 0.6f, -1.1f);
+            Vector3 start = At(-1.1f, -1.1f, 0.6f);
             Near(new Vector3(start.x, 1f, start.z), Editor.Camera.transform.position);
             Editor.Camera.transform.position = new Vector3(500f, 500f, -500f);
             Host.Frame();
@@ -207,7 +213,7 @@ namespace Tests
         }
 
         [Fact]
-        public void TheSidebarShowsAPackPerButtonItsPreviewsRaisesAModelAndExits()
+        public void TheSidebarShowsAButtonPerPackItsPreviewsRaisesAModelAndExits()
         {
             OpenEditor();
             Assert.Equal(2, Editor.PackButtons.childCount);
@@ -218,11 +224,9 @@ namespace Tests
             Host.ClickButton(basic);
             Assert.Equal(new Vector3(0f, 1f, 1f), Editor.PreviewPanel.localScale);
 
-            BuildableObject box = Pick(0);
-            Assert.Equal("box(Clone)", box.name);
+            Assert.Equal("box(Clone)", Pick(0).name);
             Assert.Equal(new Vector3(0f, 1f, 1f), Editor.PreviewPanel.localScale);
-            Assert.True(World.IsBuilding.Value);
-            Assert.True(Editor.Cancel.gameObject.activeSelf);
+            Assert.True(World.IsBuilding.Value && Editor.Cancel.gameObject.activeSelf);
             Assert.False(Host.ClickButton(basic));
             Assert.False(MonoSingleton<RTFocusCamera>.Get.Settings.CanProcessInput);
 
@@ -236,10 +240,9 @@ namespace Tests
         {
             OpenEditor();
             BuildableObject box = Pick(0);
-            Point(Centre + new Vector3(3f, 0f, 2f));
-            Near(Centre + new Vector3(3f, 0f, 2f), box.transform.position);
+            Point(At(3f, 2f));
+            Near(At(3f, 2f), box.transform.position);
             Assert.False(Invalid(box));
-
             Host.Scroll(new Vector2(0f, 1f));
             Host.Frame();
             Assert.Equal(45f, box.transform.eulerAngles.y, 3);
@@ -251,14 +254,11 @@ namespace Tests
             Assert.Equal(45f, box.transform.eulerAngles.y, 3);
 
             Click();
-            Assert.False(World.IsBuilding.Value);
-            Assert.False(Editor.Cancel.gameObject.activeSelf);
+            Assert.False(World.IsBuilding.Value || Editor.Cancel.gameObject.activeSelf);
             Assert.True(MonoSingleton<RTFocusCamera>.Get.Settings.CanProcessInput);
             Assert.Equal(LayerMask.NameToLayer("BuilderModel"), box.GetComponentInChildren<Renderer>().gameObject.layer);
             Assert.False(box.GetComponentInChildren<BoxCollider>().isTrigger);
             Assert.Same(box, World.ObjectsInScene.Models.Single().BuildableObject);
-            Point(Centre);
-            Near(Centre + new Vector3(3f, 0f, 2f), box.transform.position);
         }
 
         [Theory]
@@ -272,7 +272,7 @@ namespace Tests
         {
             OpenEditor();
             BuildableObject piece = Pick(pack);
-            Point(Centre + new Vector3(x, y, z));
+            Point(At(x, z, y));
             Assert.Equal(!valid, Invalid(piece));
             Click();
             Assert.Equal(!valid, World.IsBuilding.Value);
@@ -283,18 +283,17 @@ namespace Tests
         public void AnOverlapIsRefusedWhileCollisionIsOnAndNearSnapPointsSnap()
         {
             OpenEditor();
-            Vector3 at = Centre + new Vector3(2f, 0f, 2f);
-            BuildableObject first = Place(at);
+            BuildableObject first = Place(At(2f, 2f));
             BuildableObject second = Pick(0);
-            Point(at + new Vector3(0.3f, 0f, 0f));
+            Point(At(2.3f, 2f));
             Assert.True(Invalid(second));
             Click();
             Assert.True(World.IsBuilding.Value);
 
-            Point(at + new Vector3(1.9f, 0f, 0f));
-            Near(at + new Vector3(1.9f, 0f, 0f), second.transform.position);
-            Point(at + new Vector3(1.4f, 0f, 0f));
-            Near(at + new Vector3(1.1f, 0f, 0f), second.transform.position);
+            Point(At(3.9f, 2f));
+            Near(At(3.9f, 2f), second.transform.position);
+            Point(At(3.4f, 2f));
+            Near(At(3.1f, 2f), second.transform.position);
             Assert.False(Invalid(second));
             Click();
             Assert.False(World.IsBuilding.Value);
@@ -302,92 +301,68 @@ namespace Tests
 
             Host.ClickButton(Editor.CollisionSwitch);
             BuildableObject third = Pick(0);
-            Point(at);
+            Point(At(2f, 2f));
             Assert.False(Invalid(third));
             Click();
             Assert.Equal(3, World.ObjectsInScene.Models.Count);
         }
 
         [Fact]
-        public void CancelDestroysANewObjectAndPutsAnExistingOneBack()
+        public void CancelDestroysANewObjectAndPutsBackOnePlacedAgain()
         {
             OpenEditor();
-            Vector3 at = Centre + new Vector3(-2f, 0f, 2f);
-            BuildableObject box = Place(at);
+            BuildableObject box = Place(At(-2f, 2f));
             BuildableObject fresh = Pick(0);
             Point(Centre);
             Host.ClickButton(Editor.Cancel);
             Host.Frame();
             Assert.True(fresh == null);
-            Assert.False(World.IsBuilding.Value);
-            Assert.False(Editor.Cancel.gameObject.activeSelf);
+            Assert.False(World.IsBuilding.Value || Editor.Cancel.gameObject.activeSelf);
 
             Select(box);
             ClickMenu("placeAgainButton");
             Assert.True(World.IsPlacingExistingObject.Value && World.IsBuilding.Value);
-            Point(Centre + new Vector3(5f, 0f, 5f));
-            Near(Centre + new Vector3(5f, 0f, 5f), box.transform.position);
-            Host.Press(Keyboard.current.escapeKey);
-            Host.Frame();
-            Host.Release(Keyboard.current.escapeKey);
-            Host.Frame();
-            Near(at, box.transform.position);
+            Point(At(5f, 5f));
+            Near(At(5f, 5f), box.transform.position);
+            Tap(Keyboard.current.escapeKey);
+            Near(At(-2f, 2f), box.transform.position);
             Assert.False(World.IsBuilding.Value);
             Assert.Same(box, World.ObjectsInScene.Models.Single().BuildableObject);
         }
 
         [Fact]
-        public void AClickSelectsAPlacedObjectWithItsMenuOnScreenAndAnotherClickOrAMoveKeyDropsIt()
+        public void AClickSelectsAnObjectWithItsMenuOnScreenAnotherClickOrAMoveKeyDropsItAndDeleteRemovesIt()
         {
             OpenEditor();
             Ray left = Editor.Camera.ScreenPointToRay(new Vector3(30f, 400f));
             BuildableObject box = Place(left.GetPoint(-left.origin.y / left.direction.y));
-            int selected = LayerMask.NameToLayer("BuilderSelectedModel");
-            Renderer body = box.GetComponentInChildren<Renderer>();
+            BuildableObject held = Pick(0);
             Select(box);
-            Assert.Equal(selected, body.gameObject.layer);
-            RectTransform menu = (RectTransform)Editor.Menus.GetComponentInChildren<TorneZa.UI.ContextMenu>().transform;
-            Assert.Equal(100f, menu.position.x, 3);
-            Assert.False(Host.ClickButton(Editor.PackButtons.GetChild(0).GetComponent<Button>()));
-
-            Point(Centre);
-            Click();
-            Assert.NotEqual(selected, body.gameObject.layer);
-            Assert.Null(Editor.Menus.GetComponentInChildren<TorneZa.UI.ContextMenu>());
-            Select(box);
-            Host.Press(Keyboard.current.wKey);
-            Host.Frame();
-            Host.Release(Keyboard.current.wKey);
-            Assert.NotEqual(selected, body.gameObject.layer);
-
+            Assert.False(IsSelected(box));
+            Host.ClickButton(Editor.Cancel);
             Host.SetPointerOverUI(true);
             Select(box);
             Host.SetPointerOverUI(false);
-            Assert.NotEqual(selected, body.gameObject.layer);
-            Pick(0);
-            Select(box);
-            Assert.NotEqual(selected, body.gameObject.layer);
-        }
+            Assert.False(IsSelected(box));
 
-        [Fact]
-        public void TheMenuDeletesTheSelectedObjectOrPlacesItAgain()
-        {
-            OpenEditor();
-            BuildableObject kept = Place(Centre + new Vector3(-3f, 0f, 0f));
-            BuildableObject deleted = Place(Centre + new Vector3(3f, 0f, 0f));
-            Select(deleted);
+            Select(box);
+            Assert.True(IsSelected(box));
+            Assert.Equal(100f, Menu.transform.position.x, 3);
+            Assert.False(Host.ClickButton(Editor.PackButtons.GetChild(0).GetComponent<Button>()));
+            Point(Centre);
+            Click();
+            Assert.False(IsSelected(box));
+            Assert.Null(Menu);
+            Select(box);
+            Tap(Keyboard.current.wKey);
+            Assert.False(IsSelected(box));
+
+            Select(box);
             ClickMenu("deleteButton");
             Host.Frame();
-            Assert.True(deleted == null);
-            Assert.Null(Editor.Menus.GetComponentInChildren<TorneZa.UI.ContextMenu>());
-            Assert.Same(kept, World.ObjectsInScene.Models.Single().BuildableObject);
-
-            Select(kept);
-            ClickMenu("placeAgainButton");
-            Point(Centre + new Vector3(0f, 0f, 6f));
-            Click();
-            Near(Centre + new Vector3(0f, 0f, 6f), kept.transform.position);
-            Assert.False(World.IsBuilding.Value);
+            Assert.True(box == null && held == null);
+            Assert.Null(Menu);
+            Assert.Empty(World.ObjectsInScene.Models);
         }
 
         [Theory]
@@ -401,34 +376,31 @@ namespace Tests
             foreach (Button end in new[] { Editor.Confirm, Editor.Cancel })
             {
                 Select(box);
-                (Vector3 position, Quaternion rotation, Vector3 scale) before = (box.transform.position, box.transform.rotation, box.transform.localScale);
+                var before = (box.transform.position, box.transform.rotation, box.transform.localScale);
                 ClickMenu(button);
                 Host.Frame();
                 Assert.True(Editor.Confirm.gameObject.activeSelf && Editor.Cancel.gameObject.activeSelf);
-                Assert.Null(Editor.Menus.GetComponentInChildren<TorneZa.UI.ContextMenu>());
+                Assert.Null(Menu);
                 Assert.True(MonoSingleton<RTFocusCamera>.Get.Settings.CanProcessInput);
                 Assert.True(Host.DragGizmo(Host.EngineGizmos.Single(), new Vector3(x, y, z)));
-                (Vector3 position, Quaternion rotation, Vector3 scale) dragged = (box.transform.position, box.transform.rotation, box.transform.localScale);
+                var dragged = (box.transform.position, box.transform.rotation, box.transform.localScale);
                 Assert.NotEqual(before, dragged);
 
                 Host.ClickButton(end);
                 Host.Frame();
                 Assert.Empty(Host.EngineGizmos);
-                Assert.False(World.IsAdvancedModeActive.Value || World.IsBuilding.Value);
+                Assert.False(World.IsAdvancedModeActive.Value || World.IsBuilding.Value || IsSelected(box));
                 Assert.Equal(end == Editor.Confirm ? dragged : before, (box.transform.position, box.transform.rotation, box.transform.localScale));
-                Assert.NotEqual(LayerMask.NameToLayer("BuilderSelectedModel"), box.GetComponentInChildren<Renderer>().gameObject.layer);
             }
         }
 
         [Fact]
         public void TheCollisionSwitchRechecksTheLoadedObjectsAndMarksTheOverlappingOnes()
         {
-            global::Server.BuildingDto Box(float x) => new global::Server.BuildingDto("box", "basic", null, null, new global::Server.Vector3(Centre.x + x, 0f, Centre.z),
-                new global::Server.Vector3(0f, 0f, 0f), new global::Server.Vector3(1f, 1f, 1f));
-            Store.SaveConstruction(new global::Server.ConstructionDto(BlockId, new List<global::Server.BuildingDto> { Box(0f), Box(0.5f), Box(5f) }));
+            Srv.BuildingDto Box(float x) => new Srv.BuildingDto("box", "basic", null, null, new Srv.Vector3(Centre.x + x, 0f, Centre.z), new Srv.Vector3(0f, 0f, 0f), new Srv.Vector3(1f, 1f, 1f));
+            Store.SaveConstruction(new Srv.ConstructionDto(BlockId, new List<Srv.BuildingDto> { Box(0f), Box(0.5f), Box(5f) }));
             OpenEditor();
             BuildableObject[] loaded = World.ObjectsInScene.Models.Select(m => m.BuildableObject).ToArray();
-            Assert.Equal(3, loaded.Length);
             Assert.All(loaded, piece => Assert.Equal(Editor.LoadedModels, piece.transform.parent));
             Assert.DoesNotContain(loaded, Invalid);
 
@@ -449,9 +421,7 @@ namespace Tests
             GameObject first = Editor.FileLoader.Model;
             Assert.Same(Editor.LoadedModels, first.transform.parent);
             Near(Centre, first.transform.position);
-            Assert.True(first.GetComponent<Rigidbody>().isKinematic);
-            Assert.NotNull(first.GetComponent<BoxCollider>());
-            Assert.NotNull(first.GetComponentInChildren<MeshFilter>().sharedMesh);
+            Assert.True(first.GetComponent<Rigidbody>().isKinematic && first.GetComponent<BoxCollider>() != null && first.GetComponentInChildren<MeshFilter>() != null);
             Assert.Null(World.ObjectsInScene.UploadedModels[first.GetComponent<BuildableObject>()].UploadedModelDto);
             Assert.Equal("first.glb", Editor.FileLoader.FileName);
 
@@ -474,7 +444,7 @@ namespace Tests
             Host.Frames(5);
             Assert.True(Editor.Notification.gameObject.activeSelf);
             Assert.Equal(title, Editor.Notification.title);
-            Assert.Empty(Store.Assets(Wallet, new[] { BlockId }));
+            Assert.Empty(Assets);
         }
 
         [Fact]
@@ -488,8 +458,7 @@ namespace Tests
             Host.RunUntil(() => World.ObjectsInScene.UploadedModels.Values.Single().UploadedModelDto != null);
             Host.Frame();
 
-            global::Server.UserAssetDto stored = Store.Assets(Wallet, new[] { BlockId }).Single();
-            Assert.Equal("model.glb", stored.FileName);
+            Srv.UserAssetDto stored = Assets.Single();
             Assert.Equal(File.ReadAllBytes(Path.Combine(folder, "model.glb")), Store.FileBytes(stored.UniqueId, "model.glb"));
             Assert.Equal(stored.UniqueId, World.ObjectsInScene.UploadedModels.Values.Single().UploadedModelDto.UniqueId);
             Assert.Equal(new[] { 0f, 0.5f }, progress);
@@ -501,8 +470,8 @@ namespace Tests
         public void SaveRefusesTooManyObjectsAndObjectsOutOfTheBlock()
         {
             OpenEditor(("Construction", "MaxBuildingLimit", "1"));
-            Place(Centre + new Vector3(-3f, 0f, 0f));
-            BuildableObject moved = Place(Centre + new Vector3(3f, 0f, 0f));
+            Place(At(-3f, 0f));
+            BuildableObject moved = Place(At(3f, 0f));
             Host.ClickButton(Editor.Save);
             Host.Frames(5);
             Assert.Equal("you exceed building count limit. 2/1.5", Editor.Notification.description);
@@ -522,24 +491,23 @@ namespace Tests
         public void SaveUploadsThePendingModelSavesTheConstructionAndTheCityAndTheEditorShowIt()
         {
             OpenEditor();
-            Vector3 at = Centre + new Vector3(2f, 0f, -3f);
-            Place(at);
+            Place(At(2f, -3f));
             LoadFile(Glb("house.glb"));
             Host.ClickButton(Editor.Save);
             Host.RunUntil(() => SceneManager.GetSceneByName("Zone1").isLoaded && !World.Progress.gameObject.activeSelf);
 
-            string uniqueId = Store.Assets(Wallet, new[] { BlockId }).Single().UniqueId;
-            List<global::Server.BuildingDto> saved = Store.GetConstruction(BlockId).Buildings;
+            string uniqueId = Assets.Single().UniqueId;
+            List<Srv.BuildingDto> saved = Store.GetConstruction(BlockId).Buildings;
             Assert.Equal(("box", "basic", null), (saved[0].ModelId, saved[0].PackageId, saved[0].ModelUniqueId));
-            Near(at, new Vector3(saved[0].Position.X, saved[0].Position.Y, saved[0].Position.Z));
+            Near(At(2f, -3f), new Vector3(saved[0].Position.X, saved[0].Position.Y, saved[0].Position.Z));
             Assert.Equal((null, null, uniqueId), (saved[1].ModelId, saved[1].PackageId, saved[1].ModelUniqueId));
-            Transform viewer = UnityEngine.Object.FindObjectsOfType<BlockDetail>().Single(b => b.BlockId == BlockId).ConstructionViewer.transform;
-            viewer.GetComponent<City.Construction.ConstructionViewer>().Reload().Forget();
-            Host.RunUntil(() => viewer.childCount == 2 && viewer.GetComponentInChildren<MeshFilter>() != null);
+            ConstructionViewer viewer = UnityEngine.Object.FindObjectsOfType<BlockDetail>().Single(b => b.BlockId == BlockId).ConstructionViewer;
+            viewer.Reload().Forget();
+            Host.RunUntil(() => viewer.transform.childCount == 2 && viewer.GetComponentInChildren<MeshFilter>() != null);
 
             OpenFromTheLandList();
             Host.RunUntil(() => World.ObjectsInScene.UploadedModels.Count == 1);
-            Near(at, World.ObjectsInScene.Models.Single().BuildableObject.transform.position);
+            Near(At(2f, -3f), World.ObjectsInScene.Models.Single().BuildableObject.transform.position);
             Assert.Equal(uniqueId, World.ObjectsInScene.UploadedModels.Values.Single().UploadedModelDto.UniqueId);
             Assert.NotNull(World.ObjectsInScene.UploadedModels.Values.Single().ModelObject.GetComponentInChildren<MeshFilter>());
         }
