@@ -95,6 +95,7 @@ namespace Example
             world.SignalRClient = Host.CreateAsset<UltraverseSignalRClient>(("dispatcherManager", world.DispatcherManager), ("buildSettings", world.BuildSettings),
                 ("ultraverseToken", world.Token), ("gameSceneManager", world.GameSceneManager));
             world.SpinnerManager = Host.CreateAsset<SpinnerManager>(("spinner", Host.Prefab("Spinner", root => root.AddComponent<Popup>()).GetComponent<Popup>()));
+            world.CreateMapAssets();
             return world;
         }
 
@@ -173,6 +174,7 @@ namespace Example
             var player = new GameObject("Player") { tag = "Player" };
             player.AddComponent<TeleportRegisterer>();
             Host.Set(player.GetComponent<TeleportRegisterer>(), "teleportManager", TeleportManager);
+            BuildCityUi();
         }
 
         private void BuildZone(int zoneId)
