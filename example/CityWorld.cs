@@ -175,6 +175,7 @@ namespace Example
             player.AddComponent<TeleportRegisterer>();
             Host.Set(player.GetComponent<TeleportRegisterer>(), "teleportManager", TeleportManager);
             BuildCityUi();
+            BuildMultiplayer(player);
         }
 
         private void BuildZone(int zoneId)
