@@ -89,6 +89,7 @@ namespace Example
             var avatar = new AvatarDetail();
             Host.Set(avatar, "Name", "Placeholder");
             Host.Set(avatar, "Model", Host.Prefab("Avatar"));
+            foreach (string group in new[] { "Head", "BodyTop", "BodyBottom", "Accessory" }) Host.Set(avatar, group, new BodyPart[0]);
             world.AvatarDetailPack = Host.CreateAsset<AvatarDetailPack>(("AvatarDetails", new List<AvatarDetail> { avatar }));
             world.PlayerAvatar = Host.CreateAsset<PlayerAvatar>(("avatarDetailPack", world.AvatarDetailPack), ("profileApi", world.ProfileApi));
             world.DispatcherManager = Host.CreateAsset<DispatcherManager>();
@@ -175,6 +176,7 @@ namespace Example
             player.AddComponent<TeleportRegisterer>();
             Host.Set(player.GetComponent<TeleportRegisterer>(), "teleportManager", TeleportManager);
             BuildCityUi();
+            BuildMenus(player);
         }
 
         private void BuildZone(int zoneId)

@@ -83,6 +83,9 @@ namespace StandIn
         /// event's arguments (or none). Instantiate copies it with target remapped into the clone.</summary>
         public static void AddPersistentListener(UnityEventBase unityEvent, Object target, string methodName) => unityEvent.AddPersistentCall(target, methodName);
 
+        /// <summary>Wires a persistent listener with a string argument set in the editor, which the method gets in place of the event's.</summary>
+        public static void AddPersistentListener(UnityEventBase unityEvent, Object target, string methodName, string argument) => unityEvent.AddPersistentCall(target, methodName, argument);
+
         /// <summary>The screen point (for a screen-space overlay canvas) of the middle of a link's first character.</summary>
         public static Vector2 LinkScreenPoint(TMP_Text text, int linkIndex) => text.rectTransform.TransformPoint(text.CharacterCentre(text.textInfo.linkInfo[linkIndex].firstCharacterIndex));
 

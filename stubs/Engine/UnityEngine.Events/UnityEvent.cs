@@ -21,10 +21,13 @@ namespace UnityEngine.Events
     {
         [SerializeField] internal Object target;
         [SerializeField] internal string methodName;
+        [SerializeField] internal bool withArgument;
+        [SerializeField] internal string argument;
 
         internal void Invoke(object[] arguments)
         {
             if (target == null) return;
+            if (withArgument) arguments = new object[] { argument };
             MethodInfo method = Find(target.GetType(), arguments);
             if (method == null)
             {
@@ -67,6 +70,8 @@ namespace UnityEngine.Events
         private readonly List<(Delegate call, Action<object[]> run)> listeners = new List<(Delegate, Action<object[]>)>();
 
         internal void AddPersistentCall(Object target, string methodName) => m_PersistentCalls.Add(new PersistentCall { target = target, methodName = methodName });
+
+        internal void AddPersistentCall(Object target, string methodName, string argument) => m_PersistentCalls.Add(new PersistentCall { target = target, methodName = methodName, withArgument = true, argument = argument });
 
         protected void AddDelegate(Delegate call, Action<object[]> run) => listeners.Add((call, run));
 
