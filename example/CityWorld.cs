@@ -173,6 +173,7 @@ namespace Example
             var player = new GameObject("Player") { tag = "Player" };
             player.AddComponent<TeleportRegisterer>();
             Host.Set(player.GetComponent<TeleportRegisterer>(), "teleportManager", TeleportManager);
+            BuildPlayer(player);
         }
 
         private void BuildZone(int zoneId)
