@@ -5,22 +5,31 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Walking: the city scene's player driven by the input messages PlayerInput sends.</summary>
-    public class WalkingTests : CityTest
+    /// <summary>The city scene loaded alone, its player standing idle at the origin.</summary>
+    public abstract class CityPlayerTest : CityTest
     {
-        private readonly GameObject player;
-        private readonly PlayerControllerMachine machine;
-        private readonly Animator animator;
+        protected readonly GameObject player;
+        protected readonly PlayerControllerMachine machine;
 
-        public WalkingTests()
+        protected CityPlayerTest()
         {
             World.BuildScenes();
             Host.StartScene("GangnamCity");
             Host.Frame();
             player = GameObject.Find("Player");
             machine = player.GetComponent<PlayerControllerMachine>();
-            animator = player.GetComponentInChildren<Animator>();
             Host.RunUntil(() => machine.CurrentState is PlayerIdleState && machine.IsGrounded());
+        }
+    }
+
+    /// <summary>Walking: the city scene's player driven by the input messages PlayerInput sends.</summary>
+    public class WalkingTests : CityPlayerTest
+    {
+        private readonly Animator animator;
+
+        public WalkingTests()
+        {
+            animator = player.GetComponentInChildren<Animator>();
         }
 
         private void Send(string action, object value) => Host.SendInput(player, action, value);
