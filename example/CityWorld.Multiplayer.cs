@@ -24,19 +24,9 @@ namespace Example
         {
             new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" };
             new GameObject("EventSystem", typeof(EventSystem));
-            Host.Set(player.GetComponent<CharacterController>(), "center", new Vector3(0f, 1f, 0f));
-            var body = new GameObject("Body").transform;
-            body.SetParent(player.transform, false);
-            var input = player.AddComponent<PlayerControllerInputData>();
-            var machine = player.AddComponent<PlayerControllerMachine>();
-            Host.Set(machine, "characterController", player.GetComponent<CharacterController>());
-            Host.Set(machine, "characterBody", body.gameObject);
-            Host.Set(machine, "walkSpeed", 2f);
-            Host.Set(machine, "runSpeed", 5f);
-            Host.Set(machine, "rotationSpeed", 10f);
-            Host.Set(machine, "jumpPower", 5f);
-            Host.Set(machine, "gravity", 9.81f);
-            Host.Set(machine, "PlayerControllerInputData", input);
+            Transform body = player.transform.Find("Body");
+            var input = player.GetComponent<PlayerControllerInputData>();
+            var machine = player.GetComponent<PlayerControllerMachine>();
             var equipment = player.AddComponent<AvatarEquipment>();
             Host.Set(equipment, "playerAvatar", PlayerAvatar);
             Host.Set(equipment, "avatarParent", body);

@@ -175,6 +175,7 @@ namespace Example
             var player = new GameObject("Player") { tag = "Player" };
             player.AddComponent<TeleportRegisterer>();
             Host.Set(player.GetComponent<TeleportRegisterer>(), "teleportManager", TeleportManager);
+            BuildPlayer(player);
             BuildMultiplayer(player);
             BuildCityUi();
             BuildMenus(player);
