@@ -305,6 +305,7 @@ namespace Builder
                 PackageId = oldModel.PackageId,
                 GameObject = newGameObject.gameObject
             });
+            SceneManagement.Instance?.GizmoManager.ObjectAdded(newGameObject);
             // Moves the selection to the copy so a second duplicate copies the copy.
             SceneManagement.Instance?.GizmoManager.SelectObject(newGameObject.GetComponent<SelectableObject>());
         }

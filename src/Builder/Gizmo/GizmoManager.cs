@@ -75,7 +75,7 @@ namespace Builder.Gizmo
 		{
 			target.layer = LayerMask.NameToLayer("BuilderModel");
 
-			var selectableObject = target.AddComponent<SelectableObject>();
+			var selectableObject = target.TryGetComponent(out SelectableObject copied) ? copied : target.AddComponent<SelectableObject>();
 			selectableObject.OnSelected += (selectable) =>
 			{
 				// Clicks that land while the pointer hovers a gizmo handle belong to the gizmo,

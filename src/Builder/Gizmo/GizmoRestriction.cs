@@ -9,7 +9,7 @@ namespace Builder.Gizmo
 	/// </summary>
 	public class GizmoRestriction : MonoBehaviour, IRTTransformGizmoListener
 	{
-		private BoxCollider limitCollider;
+		[SerializeField] private BoxCollider limitCollider;
 
 		public bool OnCanBeTransformed(RTG.Gizmo transformGizmo)
 		{
