@@ -82,7 +82,8 @@ namespace Example
             GameObject placeholder = Host.Prefab("Placeholder", root => GameObject.CreatePrimitive(PrimitiveType.Cube).transform.SetParent(root.transform, false));
             world.BuilderModelPacks = Host.CreateAsset<BuilderModelPacks>(("Packs", new[]
             {
-                Host.CreateAsset<BuilderModelPack>(("PackageId", "basic"), ("PackageName", "Basic"), ("Models", new[] { Model("box", "Box", placeholder) }))
+                Host.CreateAsset<BuilderModelPack>(("PackageId", "basic"), ("PackageName", "Basic"), ("Models", new[] { Model("box", "Box", placeholder) })),
+                Host.CreateAsset<BuilderModelPack>(("PackageId", "street"), ("PackageName", "Street"), ("Models", new[] { Model("kiosk", "Kiosk", Host.Prefab("Kiosk", root => Cube(root, new Vector3(2f, 3f, 2f)))), Model("bench", "Bench", Host.Prefab("Bench", root => Cube(root, new Vector3(2f, 1f, 1f)))) }))
             }));
             world.ConstructionsLoader = Host.CreateAsset<ConstructionsLoader>(("loadObjectPerFrameCount", 5), ("gLTFastDeferAgent", world.DeferAgent), ("builderModelPacks", world.BuilderModelPacks),
                 ("gameSceneManager", world.GameSceneManager), ("blocks", world.Blocks), ("scaleDivider", Vector3.one));
@@ -110,6 +111,15 @@ namespace Example
             var builderModel = new BuilderModel();
             builderModel.FillData(id, name, model, false);
             return builderModel;
+        }
+
+        /// <summary>A model's cube of that size, standing on the model's pivot.</summary>
+        private static void Cube(GameObject root, Vector3 size)
+        {
+            Transform cube = GameObject.CreatePrimitive(PrimitiveType.Cube).transform;
+            cube.SetParent(root.transform, false);
+            cube.localPosition = new Vector3(0f, size.y / 2f, 0f);
+            cube.localScale = size;
         }
 
         /// <summary>Where a zone's players appear: beside its first block.</summary>
@@ -173,6 +183,7 @@ namespace Example
             var player = new GameObject("Player") { tag = "Player" };
             player.AddComponent<TeleportRegisterer>();
             Host.Set(player.GetComponent<TeleportRegisterer>(), "teleportManager", TeleportManager);
+            BuildBuilder();
         }
 
         private void BuildZone(int zoneId)
