@@ -26,19 +26,6 @@ namespace Tests
             Host.RunUntil(() => Host.OpenedUrls.Count == 1);
             Task<HttpResponseMessage> reply = new HttpClient().GetAsync("http://localhost:54345/?token=" + wallet);
             Host.RunUntil(() => reply.IsCompleted && World.Slider.value == 100f && !World.Progress.gameObject.activeSelf);
-            if (SceneManagement.Instance != null) return;
-            // The builder's scene object, when the city holds none: the pause menu reads its build mode.
-            Host.Build(() =>
-            {
-                new GameObject("RTG", typeof(RTGApp), typeof(RTFocusCamera));
-                var buildMode = new GameObject("BuildMode");
-                buildMode.SetActive(false);
-                var sceneManagement = new GameObject("SceneManagement").AddComponent<SceneManagement>();
-                Host.Set(sceneManagement, "ultraverseSignalRClient", World.SignalRClient);
-                sceneManagement.BuildMode = buildMode;
-                sceneManagement.PlayMode = new GameObject("PlayMode");
-                sceneManagement.GizmoManager = buildMode.AddComponent<GizmoManager>();
-            });
         }
 
         protected Transform Popup(string name) => World.PauseMenu.transform.Find(name + "(Clone)");
