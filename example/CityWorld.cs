@@ -82,19 +82,22 @@ namespace Example
             GameObject placeholder = Host.Prefab("Placeholder", root => GameObject.CreatePrimitive(PrimitiveType.Cube).transform.SetParent(root.transform, false));
             world.BuilderModelPacks = Host.CreateAsset<BuilderModelPacks>(("Packs", new[]
             {
-                Host.CreateAsset<BuilderModelPack>(("PackageId", "basic"), ("PackageName", "Basic"), ("Models", new[] { Model("box", "Box", placeholder) }))
+                Host.CreateAsset<BuilderModelPack>(("PackageId", "basic"), ("PackageName", "Basic"), ("Models", new[] { Model("box", "Box", placeholder) })),
+                Host.CreateAsset<BuilderModelPack>(("PackageId", "street"), ("PackageName", "Street"), ("Models", new[] { Model("kiosk", "Kiosk", Host.Prefab("Kiosk", root => Cube(root, new Vector3(2f, 3f, 2f)))), Model("bench", "Bench", Host.Prefab("Bench", root => Cube(root, new Vector3(2f, 1f, 1f)))) }))
             }));
             world.ConstructionsLoader = Host.CreateAsset<ConstructionsLoader>(("loadObjectPerFrameCount", 5), ("gLTFastDeferAgent", world.DeferAgent), ("builderModelPacks", world.BuilderModelPacks),
                 ("gameSceneManager", world.GameSceneManager), ("blocks", world.Blocks), ("scaleDivider", Vector3.one));
             var avatar = new AvatarDetail();
             Host.Set(avatar, "Name", "Placeholder");
             Host.Set(avatar, "Model", Host.Prefab("Avatar"));
+            foreach (string group in new[] { "Head", "BodyTop", "BodyBottom", "Accessory" }) Host.Set(avatar, group, new BodyPart[0]);
             world.AvatarDetailPack = Host.CreateAsset<AvatarDetailPack>(("AvatarDetails", new List<AvatarDetail> { avatar }));
             world.PlayerAvatar = Host.CreateAsset<PlayerAvatar>(("avatarDetailPack", world.AvatarDetailPack), ("profileApi", world.ProfileApi));
             world.DispatcherManager = Host.CreateAsset<DispatcherManager>();
             world.SignalRClient = Host.CreateAsset<UltraverseSignalRClient>(("dispatcherManager", world.DispatcherManager), ("buildSettings", world.BuildSettings),
                 ("ultraverseToken", world.Token), ("gameSceneManager", world.GameSceneManager));
             world.SpinnerManager = Host.CreateAsset<SpinnerManager>(("spinner", Host.Prefab("Spinner", root => root.AddComponent<Popup>()).GetComponent<Popup>()));
+            world.CreateMapAssets();
             return world;
         }
 
@@ -110,6 +113,15 @@ namespace Example
             var builderModel = new BuilderModel();
             builderModel.FillData(id, name, model, false);
             return builderModel;
+        }
+
+        /// <summary>A model's cube of that size, standing on the model's pivot.</summary>
+        private static void Cube(GameObject root, Vector3 size)
+        {
+            Transform cube = GameObject.CreatePrimitive(PrimitiveType.Cube).transform;
+            cube.SetParent(root.transform, false);
+            cube.localPosition = new Vector3(0f, size.y / 2f, 0f);
+            cube.localScale = size;
         }
 
         /// <summary>Where a zone's players appear: beside its first block.</summary>
@@ -173,6 +185,11 @@ namespace Example
             var player = new GameObject("Player") { tag = "Player" };
             player.AddComponent<TeleportRegisterer>();
             Host.Set(player.GetComponent<TeleportRegisterer>(), "teleportManager", TeleportManager);
+            BuildPlayer(player);
+            BuildMultiplayer(player);
+            BuildCityUi();
+            BuildMenus(player);
+            BuildBuilder();
         }
 
         private void BuildZone(int zoneId)
