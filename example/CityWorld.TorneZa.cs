@@ -39,7 +39,6 @@ namespace Example
             public FileLoader FileLoader;
         }
 
-        public TorneZaData TorneZaData;
         public TorneZaScene Editor;
         public ObjectsInScene ObjectsInScene;
         public BuildableObjectReferences BuildableObjectReferences;
@@ -62,7 +61,7 @@ namespace Example
         /// <summary>Creates the editor's assets and registers its scene.</summary>
         private void RegisterTorneZa()
         {
-            TorneZaData = Host.CreateAsset<TorneZaData>(("blocks", Blocks));
+            TorneZaData ??= Host.CreateAsset<TorneZaData>(("blocks", Blocks));
             ObjectsInScene = Host.CreateAsset<ObjectsInScene>();
             BuildableObjectReferences = Host.CreateAsset<BuildableObjectReferences>(("validBuildMaterial", new Material(Shader.Find("Standard")) { name = "Valid" }),
                 ("invalidBuildMaterial", new Material(Shader.Find("Standard")) { name = "Invalid" }));

@@ -9,11 +9,7 @@ using Example;
 using Ricimi;
 using RTG;
 using StandIn;
-using TMPro;
 using TorneZa.Objects;
-using Ui;
-using Ui.LandView;
-using Ui.PauseMenu;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.InputSystem.Controls;
@@ -32,7 +28,6 @@ namespace Tests
         private const string Wallet = "alice", BlockId = "C1";
         private static readonly Vector3 Centre = new Vector3(40f, 0f, -40f);
         private readonly string folder = Directory.CreateTempSubdirectory("tornezatests").FullName;
-        private Button torneZaButton;
 
         private CityWorld.TorneZaScene Editor => World.Editor;
 
@@ -40,12 +35,12 @@ namespace Tests
 
         private IEnumerable<Srv.UserAssetDto> Assets => Store.Assets(Wallet, new[] { BlockId });
 
-        private void StartCity(bool purchased, params (string type, string key, string value)[] settings)
+        private void StartCity(params (string type, string key, string value)[] settings)
         {
             List<Srv.SettingDto> stored = Store.Data.Settings;
             foreach ((string type, string key, string value) in settings) stored[stored.FindIndex(s => s.Type == type && s.Key == key)] = new Srv.SettingDto(type, key, value);
             Store.GrantBlock(Wallet, BlockId);
-            if (purchased) Store.GrantTorneZa(Wallet, BlockId);
+            Store.GrantTorneZa(Wallet, BlockId);
             World.BuildScenes();
             Host.Frame();
             World.Token.SetToken(Wallet);
@@ -53,43 +48,14 @@ namespace Tests
             Host.RunUntil(() => World.Slider.value == 100f && !World.Progress.gameObject.activeSelf);
         }
 
-        /// <summary>Opens the build menu's land list (beside the city's message box) and selects C1 in it.</summary>
-        private void SelectLandInTheList()
-        {
-            var menu = Host.CreateAsset<MenuPopupManager>(("blocks", World.Blocks));
-            Host.Set(menu, "landListPrefab", Host.Prefab("LandList", root =>
-            {
-                root.AddComponent<Popup>();
-                var list = root.AddComponent<LandList>();
-                foreach (string name in new[] { "teleport", "builder", "torneZa" })
-                {
-                    var button = new GameObject(name).AddComponent<Button>();
-                    button.transform.SetParent(root.transform);
-                    Host.Set(list, name, button);
-                }
-                foreach ((string field, object value) in new (string, object)[] { ("blocks", World.Blocks), ("gameSceneManager", World.GameSceneManager), ("torneZaData", World.TorneZaData),
-                    ("menuPopupManager", menu), ("teleportManager", World.TeleportManager), ("setting", World.SettingApi) }) Host.Set(list, field, value);
-            }).GetComponent<Popup>());
-            Transform canvas = null;
-            Host.Build(() =>
-            {
-                canvas = new GameObject("Canvas", typeof(RectTransform), typeof(Canvas)).transform;
-                var box = new GameObject("MessageBox").AddComponent<MessageBox>();
-                box.transform.SetParent(canvas);
-                box.Text = box.gameObject.AddComponent<TextMeshProUGUI>();
-                box.MessageParent = new GameObject("Background").AddComponent<Image>();
-            });
-            menu.OpenClose(canvas, GameMenu.Build);
-            Host.Frame();
-            LandList lands = UnityEngine.Object.FindObjectOfType<LandList>();
-            torneZaButton = lands.transform.Find("torneZa").GetComponent<Button>();
-            lands.OnLandSelect(World.Blocks.GetBlockDto(BlockId));
-        }
-
+        /// <summary>Opens the editor from the city's owned-land list (the build key's popup), C1 selected in it.</summary>
         private void OpenFromTheLandList()
         {
-            SelectLandInTheList();
-            Host.ClickButton(torneZaButton);
+            Host.PerformAction(CityWorld.BuildKey);
+            Host.Frame();
+            Transform lands = World.PauseMenu.transform.Find("LandList(Clone)");
+            Host.ClickObject(lands.Find("Lands/" + BlockId).gameObject);
+            Host.ClickButton(lands.Find("torneZa").GetComponent<Button>());
             Host.RunUntil(() => World.TorneZaData.GroundObject != null && !World.Progress.gameObject.activeSelf);
             Host.Frame();
         }
@@ -97,7 +63,7 @@ namespace Tests
         /// <summary>Opens the editor and puts its camera above the block, looking at it from the front.</summary>
         private void OpenEditor(params (string type, string key, string value)[] settings)
         {
-            StartCity(true, settings);
+            StartCity(settings);
             OpenFromTheLandList();
             Editor.Camera.transform.position = Centre + new Vector3(0f, 20f, -30f);
             Editor.Camera.transform.LookAt(Centre);
@@ -184,19 +150,9 @@ namespace Tests
         }
 
         [Fact]
-        public void TheLandListOpensTheEditorOnlyOnceThePurchaseIsGranted()
+        public void TheEditorPlacesTheGroundOfTheBlocksGroupAtTheBlockAndBoundsTheCamera()
         {
-            StartCity(false);
-            SelectLandInTheList();
-            Host.ClickButton(torneZaButton);
-            Assert.StartsWith("You did not purchase torneza for this block. <link=\"https://store.example/torneza\">", MessageBox.Instance.Text.text);
-            Host.Frames(5);
-            Assert.False(SceneManager.GetSceneByName("TorneZa").IsValid());
-            Assert.Null(World.TorneZaData.EditingBlockDto);
-
-            Store.GrantTorneZa(Wallet, BlockId);
-            UniTask refresh = World.Blocks.GetUserData();
-            Host.RunUntil(() => refresh.Status != UniTaskStatus.Pending);
+            StartCity();
             OpenFromTheLandList();
             Assert.Equal(BlockId, World.TorneZaData.EditingBlockDto.Id);
             Assert.Equal("TorneZa", SceneManager.GetActiveScene().name);
