@@ -5,7 +5,6 @@ using Cysharp.Threading.Tasks;
 using CustomAvatar;
 using Example;
 using StandIn;
-using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;

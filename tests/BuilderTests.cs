@@ -1,16 +1,11 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net.Http;
 using System.Reflection;
-using System.Runtime.InteropServices;
-using System.Threading.Tasks;
 using DTO;
 using Builder;
 using City.Block;
 using Core;
-using SharpGLTF.Memory;
 using RTG;
 using StandIn;
 using Ui;
@@ -22,7 +17,6 @@ using UnityEngine.InputSystem;
 using UnityEngine.InputSystem.Controls;
 using UnityEngine.UI;
 using Xunit;
-using Gltf = SharpGLTF.Schema2;
 using Object = UnityEngine.Object;
 using Vector2 = UnityEngine.Vector2;
 using Vector3 = UnityEngine.Vector3;
@@ -43,12 +37,7 @@ namespace Tests
                 Store.Data.Settings.RemoveAll(s => s.Type == type && s.Key == key);
                 Store.Data.Settings.Add(new global::Server.SettingDto(type, key, value));
             }
-            World.BuildScenes();
-            Host.Frame();
-            Host.ClickButton(World.LoginButton);
-            Host.RunUntil(() => Host.OpenedUrls.Count == 1);
-            Task<HttpResponseMessage> reply = new HttpClient().GetAsync("http://localhost:54345/?token=" + Wallet);
-            Host.RunUntil(() => reply.IsCompleted && World.Slider.value == 100f && !World.Progress.gameObject.activeSelf);
+            SignIn(Wallet);
         }
 
         /// <summary>Opens the build menu's land list, selects the block and presses its builder button.</summary>
@@ -374,21 +363,11 @@ namespace Tests
         {
             const int count = 45000;
             var positions = new float[count * 3];
-            var indices = new uint[count];
             for (int i = 0; i < count; i++)
             {
-                (positions[i * 3], positions[i * 3 + 1], positions[i * 3 + 2], indices[i]) = (i % 3 == 1 ? 2f : 0f, i % 3 == 2 ? 2f : 0f, (float)i / (count - 1), (uint)i);
+                (positions[i * 3], positions[i * 3 + 1], positions[i * 3 + 2]) = (i % 3 == 1 ? 2f : 0f, i % 3 == 2 ? 2f : 0f, (float)i / (count - 1));
             }
-            Gltf.ModelRoot model = Gltf.ModelRoot.CreateModel();
-            Gltf.Accessor position = model.CreateAccessor();
-            position.SetData(model.UseBufferView(MemoryMarshal.AsBytes(positions.AsSpan()).ToArray(), 0, null, 0, Gltf.BufferMode.ARRAY_BUFFER), 0, count, AttributeFormat.Float3);
-            Gltf.Accessor index = model.CreateAccessor();
-            index.SetData(model.UseBufferView(MemoryMarshal.AsBytes(indices.AsSpan()).ToArray(), 0, null, 0, Gltf.BufferMode.ELEMENT_ARRAY_BUFFER), 0, count, new AttributeFormat(Gltf.IndexEncodingType.UNSIGNED_INT));
-            Gltf.MeshPrimitive primitive = model.CreateMesh("Heap").CreatePrimitive();
-            primitive.SetVertexAccessor("POSITION", position);
-            primitive.SetIndexAccessor(index);
-            model.UseScene("Main").CreateNode("Heap").Mesh = model.LogicalMeshes[0];
-            byte[] bytes = model.WriteGLB().ToArray();
+            byte[] bytes = Glb.Of(positions);
             string path = Path.Combine(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "builder-tests")).FullName, name);
             File.WriteAllBytes(path, bytes);
             Host.NextFileDialog(path);

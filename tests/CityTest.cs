@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Net.Http;
 using System.Threading.Tasks;
 using Example;
 using Microsoft.AspNetCore.Builder;
@@ -23,6 +24,17 @@ namespace Tests
             Server = Task.Run(() => global::Server.ServerApp.StartAsync("http://127.0.0.1:0")).Result;
             Root = Server.Urls.First();
             World = CityWorld.CreateAssets(Root);
+        }
+
+        /// <summary>Signs the wallet in as the browser would and runs frames until the city has started.</summary>
+        protected void SignIn(string wallet = "alice")
+        {
+            World.BuildScenes();
+            Host.Frame();
+            Host.ClickButton(World.LoginButton);
+            Host.RunUntil(() => Host.OpenedUrls.Count == 1);
+            Task<HttpResponseMessage> reply = new HttpClient().GetAsync("http://localhost:54345/?token=" + wallet);
+            Host.RunUntil(() => reply.IsCompleted && World.Slider.value == 100f && !World.Progress.gameObject.activeSelf);
         }
 
         protected global::Server.Store Store => global::Server.ServerApp.Store(Server);

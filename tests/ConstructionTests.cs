@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
@@ -10,7 +9,6 @@ using Cysharp.Threading.Tasks;
 using StandIn;
 using UnityEngine;
 using Xunit;
-using Gltf = SharpGLTF.Schema2;
 using ServerBuilding = Server.BuildingDto;
 using ServerConstruction = Server.ConstructionDto;
 using ServerVector = Server.Vector3;
@@ -100,7 +98,7 @@ namespace Tests
         public void AnUploadedModelLoadsByItsUrlWithMeshCollidersOnTheBuilderModelLayer()
         {
             Store.GrantBlock("alice", "A1");
-            Upload("model-1", Glb());
+            Upload("model-1", Glb.Of(new[] { 0f, 0f, 0f, 1f, 0f, 0f, 0f, 1f, 0f }));
             Save(new ServerBuilding(null, null, null, "model-1", new ServerVector(3f, 0f, -8f), new ServerVector(0f, 45f, 0f), new ServerVector(2f, 2f, 2f)));
             StartCity();
             Step(3f);
@@ -144,19 +142,5 @@ namespace Tests
             Assert.True(Task.Run(() => new HttpClient().SendAsync(request)).Result.IsSuccessStatusCode);
         }
 
-        /// <summary>A .glb of one node with a one-triangle mesh.</summary>
-        private static byte[] Glb()
-        {
-            var model = Gltf.ModelRoot.CreateModel();
-            float[] corners = { 0f, 0f, 0f, 1f, 0f, 0f, 0f, 1f, 0f };
-            var bytes = new byte[corners.Length * 4];
-            Buffer.BlockCopy(corners, 0, bytes, 0, bytes.Length);
-            Gltf.Accessor positions = model.CreateAccessor();
-            positions.SetData(model.UseBufferView(bytes, 0, null, 0, Gltf.BufferMode.ARRAY_BUFFER), 0, 3, SharpGLTF.Memory.AttributeFormat.Float3);
-            Gltf.Mesh mesh = model.CreateMesh("Triangle");
-            mesh.CreatePrimitive().SetVertexAccessor("POSITION", positions);
-            model.UseScene("Main").CreateNode("Triangle").Mesh = mesh;
-            return model.WriteGLB().ToArray();
-        }
     }
 }

@@ -1,6 +1,4 @@
 using System.Linq;
-using System.Net.Http;
-using System.Threading.Tasks;
 using StandIn;
 using TMPro;
 using Ui;
@@ -24,12 +22,8 @@ namespace Tests
         {
             var building = new global::Server.BuildingDto("box", "basic", null, null, new(0, 0, 0), new(0, 0, 0), new(1, 1, 1));
             Store.SaveConstruction(new global::Server.ConstructionDto(block, Enumerable.Repeat(building, count).ToList()));
-            World.BuildScenes();
-            Host.Frame();
-            Host.ClickButton(World.LoginButton);
-            Host.RunUntil(() => Host.OpenedUrls.Count == 1);
-            Task<HttpResponseMessage> reply = new HttpClient().GetAsync("http://localhost:54345/?token=alice");
-            Host.RunUntil(() => reply.IsCompleted && World.Slider.value == 100f && !World.Progress.gameObject.activeSelf && World.Constructions.BuildingsCount.Count == 1);
+            SignIn();
+            Host.RunUntil(() => World.Constructions.BuildingsCount.Count == 1);
             player = GameObject.Find("Player");
 
             World.MenuPopupManager.OpenClose(World.UiCanvas.transform, GameMenu.Map);

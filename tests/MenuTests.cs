@@ -1,9 +1,5 @@
 using System.Linq;
-using System.Net.Http;
-using System.Threading.Tasks;
-using Builder.Gizmo;
 using Example;
-using RTG;
 using StandIn;
 using TMPro;
 using Ui;
@@ -18,16 +14,6 @@ namespace Tests
     /// <summary>A test that signs in and has the city up, with its menus under the pause menu.</summary>
     public abstract class MenuTest : CityTest
     {
-        protected void SignIn(string wallet = "alice")
-        {
-            World.BuildScenes();
-            Host.Frame();
-            Host.ClickButton(World.LoginButton);
-            Host.RunUntil(() => Host.OpenedUrls.Count == 1);
-            Task<HttpResponseMessage> reply = new HttpClient().GetAsync("http://localhost:54345/?token=" + wallet);
-            Host.RunUntil(() => reply.IsCompleted && World.Slider.value == 100f && !World.Progress.gameObject.activeSelf);
-        }
-
         protected Transform Popup(string name) => World.PauseMenu.transform.Find(name + "(Clone)");
 
         protected void Press(string key)

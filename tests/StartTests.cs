@@ -17,7 +17,7 @@ namespace Tests
 {
     public class StartTests : CityTest
     {
-        private static Task<HttpResponseMessage> SignIn(string query) => new HttpClient().GetAsync("http://localhost:54345/" + query);
+        private static Task<HttpResponseMessage> Redirect(string query) => new HttpClient().GetAsync("http://localhost:54345/" + query);
 
         private static bool Loaded(string scene) => SceneManager.GetSceneByName(scene).isLoaded;
 
@@ -49,7 +49,7 @@ namespace Tests
         private (HttpResponseMessage reply, List<(float value, string text)> bar) StartCity()
         {
             PressLogin();
-            Task<HttpResponseMessage> reply = SignIn("?token=alice");
+            Task<HttpResponseMessage> reply = Redirect("?token=alice");
             List<(float, string)> bar = Bar(() => reply.IsCompleted && World.Slider.value == 100f && !World.Progress.gameObject.activeSelf);
             return (reply.Result, bar);
         }
@@ -90,7 +90,7 @@ namespace Tests
         public void SignInWithoutATokenStartsNothingAndFreesThePort()
         {
             PressLogin();
-            Task<HttpResponseMessage> reply = SignIn("");
+            Task<HttpResponseMessage> reply = Redirect("");
             Host.RunUntil(() => reply.IsCompleted);
 
             Assert.Equal(400, (int)reply.Result.StatusCode);
@@ -101,7 +101,7 @@ namespace Tests
             World.Login.gameObject.SetActive(true);
             Host.ClickButton(World.LoginButton);
             Host.RunUntil(() => Host.OpenedUrls.Count == 2);
-            Task<HttpResponseMessage> second = SignIn("?token=bob");
+            Task<HttpResponseMessage> second = Redirect("?token=bob");
             Host.RunUntil(() => second.IsCompleted);
             Assert.Equal(200, (int)second.Result.StatusCode);
         }

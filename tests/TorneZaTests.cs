@@ -1,10 +1,8 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using City.Block;
 using City.Construction;
-using Cysharp.Threading.Tasks;
 using Example;
 using Ricimi;
 using RTG;
@@ -17,7 +15,6 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 using ContextMenu = TorneZa.UI.ContextMenu;
-using Gltf = SharpGLTF.Schema2;
 using Srv = Server;
 
 namespace Tests
@@ -118,24 +115,10 @@ namespace Tests
         private static void Near(Vector3 expected, Vector3 actual) => Assert.True((expected - actual).magnitude < 1e-3f, expected + " vs " + actual);
 
         /// <summary>A .glb of a tetrahedron, its node's name giving the file the wanted size.</summary>
-        private string Glb(string fileName, int nameLength = 4)
+        private string GlbFile(string fileName, int nameLength = 4)
         {
-            var model = Gltf.ModelRoot.CreateModel();
-            Gltf.Accessor Accessor<T>(T[] values, Gltf.BufferMode mode, SharpGLTF.Memory.AttributeFormat format) where T : struct
-            {
-                var bytes = new byte[values.Length * 4];
-                Buffer.BlockCopy(values, 0, bytes, 0, bytes.Length);
-                Gltf.Accessor accessor = model.CreateAccessor();
-                accessor.SetData(model.UseBufferView(bytes, 0, null, 0, mode), 0, values.Length / (mode == Gltf.BufferMode.ARRAY_BUFFER ? 3 : 1), format);
-                return accessor;
-            }
-            Gltf.Mesh mesh = model.CreateMesh("Tetra");
-            Gltf.MeshPrimitive primitive = mesh.CreatePrimitive();
-            primitive.SetVertexAccessor("POSITION", Accessor(new float[] { 0, 0, 0, 1, 0, 0, 0, 1, 0, 0, 0, 1 }, Gltf.BufferMode.ARRAY_BUFFER, SharpGLTF.Memory.AttributeFormat.Float3));
-            primitive.SetIndexAccessor(Accessor(new[] { 0, 1, 2, 0, 1, 3, 0, 2, 3, 1, 2, 3 }, Gltf.BufferMode.ELEMENT_ARRAY_BUFFER, new SharpGLTF.Memory.AttributeFormat(Gltf.IndexEncodingType.UNSIGNED_INT)));
-            model.UseScene("Main").CreateNode(new string('n', nameLength)).Mesh = mesh;
             string path = Path.Combine(folder, fileName);
-            File.WriteAllBytes(path, model.WriteGLB().ToArray());
+            File.WriteAllBytes(path, Glb.Of(new float[] { 0, 0, 0, 1, 0, 0, 0, 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1, 0, 0, 0, 1, 1, 0, 0, 0, 1, 0, 0, 0, 1 }, nameLength));
             return path;
         }
 
@@ -373,7 +356,7 @@ namespace Tests
         public void FileLoaderLoadsAPickedGlbAsTheOneUploadedModelOfTheBlock()
         {
             OpenEditor();
-            LoadFile(Glb("first.glb"));
+            LoadFile(GlbFile("first.glb"));
             GameObject first = Editor.FileLoader.Model;
             Assert.Same(Editor.LoadedModels, first.transform.parent);
             Near(Centre, first.transform.position);
@@ -381,7 +364,7 @@ namespace Tests
             Assert.Null(World.ObjectsInScene.UploadedModels[first.GetComponent<BuildableObject>()].UploadedModelDto);
             Assert.Equal("first.glb", Editor.FileLoader.FileName);
 
-            LoadFile(Glb("second.glb"));
+            LoadFile(GlbFile("second.glb"));
             Host.Frame();
             Assert.True(first == null);
             Assert.Equal(Editor.FileLoader.Model, World.ObjectsInScene.UploadedModels.Values.Single().ModelObject);
@@ -395,7 +378,7 @@ namespace Tests
         public void TheUploaderRefusesNoFileALargeOneOrOneNotGlb(string file, string title)
         {
             OpenEditor(("UserAsset", "TotalModelSize", "1"));
-            if (file != null) LoadFile(Glb(file, file.StartsWith("large") ? 3000 : 4));
+            if (file != null) LoadFile(GlbFile(file, file.StartsWith("large") ? 3000 : 4));
             Host.ClickButton(Editor.Upload);
             Host.Frames(5);
             Assert.True(Editor.Notification.gameObject.activeSelf);
@@ -407,7 +390,7 @@ namespace Tests
         public void TheUploaderSendsTheModelInChunksWithProgress()
         {
             OpenEditor();
-            LoadFile(Glb("model.glb", 600000));
+            LoadFile(GlbFile("model.glb", 600000));
             var progress = new List<float>();
             World.UploadProgress.OnValueChanged += progress.Add;
             Host.ClickButton(Editor.Upload);
@@ -448,7 +431,7 @@ namespace Tests
         {
             OpenEditor();
             Place(At(2f, -3f));
-            LoadFile(Glb("house.glb"));
+            LoadFile(GlbFile("house.glb"));
             Host.ClickButton(Editor.Save);
             Host.RunUntil(() => SceneManager.GetSceneByName("Zone1").isLoaded && !World.Progress.gameObject.activeSelf);
 
