@@ -10,8 +10,6 @@ namespace StandIn
         /// <summary>Gives the next answer of a file dialog: the picked paths, or none for cancel.</summary>
         public static void NextFileDialog(params string[] paths) => FileDialogs.Answer(paths ?? new string[0]);
 
-        /// <summary>Whether a file dialog waits for its answer.</summary>
-        public static bool FileDialogOpen => FileDialogs.IsOpen;
     }
 
     internal static class FileDialogs

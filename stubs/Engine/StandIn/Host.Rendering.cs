@@ -18,7 +18,5 @@ namespace StandIn
             animator.gameObject.SendMessage(function, animationEvent, SendMessageOptions.DontRequireReceiver);
         }
 
-        /// <summary>The renderers the outline feature was last given.</summary>
-        public static IReadOnlyList<Renderer> OutlinedRenderers(BlurredBufferMultiObjectOutlineRendererFeature feature) => feature.renderers;
     }
 }

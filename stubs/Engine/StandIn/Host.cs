@@ -149,7 +149,6 @@ namespace StandIn
             World.RunCoroutines(Phase.FixedUpdate);
             World.RunStarts();
             World.RunPhase("Update");
-            World.RunScheduled();
             World.RunCoroutines(Phase.Update);
             context.Pump();
             Loop.RunUpdate();

@@ -30,14 +30,6 @@ namespace StandIn
 
     internal static class World
     {
-        private sealed class Scheduled
-        {
-            internal MonoBehaviour target;
-            internal string method;
-            internal float due;
-            internal float repeat;
-        }
-
         internal static readonly List<GameObject> all = new List<GameObject>();
         internal static readonly List<SceneData> scenes = new List<SceneData>();
         internal static readonly List<ScriptableObject> assets = new List<ScriptableObject>();
@@ -48,7 +40,6 @@ namespace StandIn
 
         private static readonly List<MonoBehaviour> pendingStarts = new List<MonoBehaviour>();
         private static readonly List<(Object target, float due)> pendingDestroys = new List<(Object, float)>();
-        private static readonly List<Scheduled> scheduled = new List<Scheduled>();
         private static readonly List<List<GameObject>> deferred = new List<List<GameObject>>();
 
         internal static void Register(GameObject gameObject)
@@ -66,8 +57,6 @@ namespace StandIn
         internal static IEnumerable<GameObject> AllGameObjects() => all.Where(g => !g.destroyed && g.scene.isLoaded).ToArray();
 
         internal static IEnumerable<GameObject> Roots() => AllGameObjects().Where(g => g.transform.parent == null);
-
-        internal static int RootIndex(GameObject gameObject) => all.Where(g => g.transform.parent == null && g.sceneData == gameObject.sceneData).ToList().IndexOf(gameObject);
 
         internal static IEnumerable<Object> FindAll(Type type, bool includeInactive)
         {
@@ -223,11 +212,6 @@ namespace StandIn
             foreach (GameObject descendant in Subtree(root)) descendant.sceneData = dontDestroyScene;
         }
 
-        internal static void MoveToScene(GameObject root, SceneData scene)
-        {
-            foreach (GameObject descendant in Subtree(root)) descendant.sceneData = scene;
-        }
-
         internal static void QueueDestroy(Object target, float delay)
         {
             target.destroyQueued = true;
@@ -376,10 +360,6 @@ namespace StandIn
             Messages.Call(asset, "OnEnable");
         }
 
-        internal static void Schedule(MonoBehaviour target, string method, float delay, float repeat) => scheduled.Add(new Scheduled { target = target, method = method, due = Time.time + delay, repeat = repeat });
-
-        internal static void CancelSchedule(MonoBehaviour target, string method) => scheduled.RemoveAll(s => s.target == target && (method == null || s.method == method));
-
         internal static void Broadcast(string message)
         {
             foreach (MonoBehaviour behaviour in Behaviours()) Messages.Call(behaviour, message);
@@ -425,22 +405,6 @@ namespace StandIn
             }
         }
 
-        internal static void RunScheduled()
-        {
-            foreach (Scheduled entry in scheduled.ToArray())
-            {
-                if (entry.target == null)
-                {
-                    scheduled.Remove(entry);
-                    continue;
-                }
-                if (Time.time < entry.due || !entry.target.gameObject.activeInHierarchy) continue;
-                if (entry.repeat > 0f) entry.due += entry.repeat;
-                else scheduled.Remove(entry);
-                Messages.Call(entry.target, entry.method);
-            }
-        }
-
         internal static void RunDestroys()
         {
             foreach ((Object target, float due) entry in pendingDestroys.ToArray())
@@ -471,7 +435,6 @@ namespace StandIn
             assets.Clear();
             pendingStarts.Clear();
             pendingDestroys.Clear();
-            scheduled.Clear();
             deferred.Clear();
             prefabDepth = 0;
             loadingScene = null;

@@ -33,8 +33,6 @@ namespace UnityEngine.SceneManagement
 
         public string path => data == null ? "" : "Assets/Scenes/" + data.name + ".unity";
 
-        public int rootCount => GetRootGameObjects().Length;
-
         public bool IsValid() => data != null;
 
         public GameObject[] GetRootGameObjects()
@@ -74,8 +72,6 @@ namespace UnityEngine.SceneManagement
         public static int sceneCount => World.scenes.Count;
 
         public static int loadedSceneCount => World.scenes.Count(s => s.isLoaded);
-
-        public static int sceneCountInBuildSettings => registered.Count;
 
         public static Scene GetActiveScene() => new Scene(World.activeScene);
 
@@ -129,11 +125,6 @@ namespace UnityEngine.SceneManagement
             var job = new Job { operation = new AsyncOperation(), scene = scene.data, unload = true };
             jobs.Add(job);
             return job.operation;
-        }
-
-        public static void MoveGameObjectToScene(GameObject go, Scene scene)
-        {
-            if (go.transform.parent == null && scene.isLoaded) World.MoveToScene(go, scene.data);
         }
 
         /// <summary>Advances the loads and unloads by one frame (run by the host at the start of each frame).</summary>

@@ -50,15 +50,6 @@ namespace UnityEngine
         {
         }
 
-        public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0f)
-        {
-        }
-    }
-
-    public enum RuntimePlatform
-    {
-        LinuxPlayer = 13,
-        WebGLPlayer = 17
     }
 
     public static class Application
@@ -71,15 +62,7 @@ namespace UnityEngine
 
         public static bool isFocused => true;
 
-        public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
-
         public static int targetFrameRate { get; set; } = -1;
-
-        public static string persistentDataPath => System.IO.Path.Combine(System.IO.Path.GetTempPath(), "standin-persistent");
-
-        public static string dataPath => AppContext.BaseDirectory;
-
-        public static string streamingAssetsPath => System.IO.Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
 
         public static CancellationToken exitCancellationToken => exitSource.Token;
 
@@ -108,7 +91,6 @@ namespace UnityEngine
 
         public static Rect safeArea { get; set; } = new Rect(0f, 0f, 1920f, 1080f);
 
-        public static float dpi => 96f;
     }
 
     public enum CursorLockMode
@@ -128,8 +110,6 @@ namespace UnityEngine
     public static class QualitySettings
     {
         private static int level;
-
-        public static int GetQualityLevel() => level;
 
         public static void SetQualityLevel(int index) => level = index;
 
@@ -153,7 +133,6 @@ namespace UnityEngine
 
         public byte[] bytes => content;
 
-        public long dataSize => content.Length;
     }
 
     public static class Gizmos
@@ -166,19 +145,7 @@ namespace UnityEngine
         {
         }
 
-        public static void DrawWireCube(Vector3 center, Vector3 size)
-        {
-        }
-
         public static void DrawSphere(Vector3 center, float radius)
-        {
-        }
-
-        public static void DrawWireSphere(Vector3 center, float radius)
-        {
-        }
-
-        public static void DrawLine(Vector3 from, Vector3 to)
         {
         }
 

@@ -15,7 +15,6 @@ namespace UnityEngine
         public bool isDone { get; private set; }
         public float progress { get; protected internal set; }
         public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
 
         /// <summary>Runs the handler when the operation is done; at once if it is done already.</summary>
         public event Action<AsyncOperation> completed

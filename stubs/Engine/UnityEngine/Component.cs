@@ -84,9 +84,6 @@ namespace UnityEngine
 
         public void SendMessage(string methodName, object value, SendMessageOptions options) => owner.SendMessage(methodName, value, options);
 
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => owner.SendMessageUpwards(methodName, value, options);
-
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => owner.BroadcastMessage(methodName, parameter, options);
     }
 
     public class Behaviour : Component
@@ -130,8 +127,6 @@ namespace UnityEngine
         internal bool started;
         internal readonly List<Coroutine> coroutines = new List<Coroutine>();
 
-        public bool useGUILayout { get; set; } = true;
-
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             if (!owner.activeInHierarchy)
@@ -145,8 +140,6 @@ namespace UnityEngine
             return coroutine;
         }
 
-        public Coroutine StartCoroutine(string methodName) => StartCoroutine((IEnumerator)Messages.Find(GetType(), methodName, 0).Invoke(this, null));
-
         public void StopCoroutine(Coroutine routine)
         {
             if (routine == null) return;
@@ -154,28 +147,16 @@ namespace UnityEngine
             coroutines.Remove(routine);
         }
 
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (Coroutine coroutine in coroutines.ToArray())
-            {
-                if (coroutine.stack.Count > 0 && coroutine.stack.ToArray()[^1] == routine) StopCoroutine(coroutine);
-            }
-        }
-
         public void StopAllCoroutines()
         {
             foreach (Coroutine coroutine in coroutines.ToArray()) StopCoroutine(coroutine);
         }
 
-        public void Invoke(string methodName, float time) => World.Schedule(this, methodName, time, -1f);
+        /// <summary>Nothing is ever pending: the stand-in has no Invoke, as the program schedules none.</summary>
+        public void CancelInvoke()
+        {
+        }
 
-        public void InvokeRepeating(string methodName, float time, float repeatRate) => World.Schedule(this, methodName, time, repeatRate);
-
-        public void CancelInvoke() => World.CancelSchedule(this, null);
-
-        public void CancelInvoke(string methodName) => World.CancelSchedule(this, methodName);
-
-        public static void print(object message) => Debug.Log(message);
     }
 
     public class ScriptableObject : Object

@@ -49,8 +49,6 @@ namespace UnityEngine
 
         public bool activeInHierarchy => active && !destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 
-        public bool isStatic { get; set; }
-
         public Scene scene => transform.root.gameObject.sceneData?.Scene ?? default;
 
         public bool CompareTag(string tag) => this.tag == tag;
@@ -67,10 +65,7 @@ namespace UnityEngine
         {
             foreach (RequireComponent require in componentType.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                foreach (Type required in new[] { require.m_Type0, require.m_Type1, require.m_Type2 })
-                {
-                    if (required != null && GetComponent(required) == null) AddComponent(required);
-                }
+                if (GetComponent(require.m_Type0) == null) AddComponent(require.m_Type0);
             }
             Component component = AddComponentInternal(componentType);
             World.Wake(component);
@@ -174,17 +169,6 @@ namespace UnityEngine
             if (!received && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
 
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            for (Transform t = transform; t != null; t = t.parent) t.gameObject.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-        }
-
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            SendMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
-            foreach (Transform child in transform.children.ToArray()) child.gameObject.BroadcastMessage(methodName, parameter, options);
-        }
-
         public static GameObject Find(string name)
         {
             if (name.Contains('/'))
@@ -197,10 +181,5 @@ namespace UnityEngine
             return World.AllGameObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
         }
 
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-
-        public static GameObject FindGameObjectWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
-
-        public static GameObject[] FindGameObjectsWithTag(string tag) => World.AllGameObjects().Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
     }
 }

@@ -7,20 +7,6 @@ using StandIn;
 
 namespace UnityEngine
 {
-    [Flags]
-    public enum HideFlags
-    {
-        None = 0,
-        HideInHierarchy = 1,
-        HideInInspector = 2,
-        DontSaveInEditor = 4,
-        NotEditable = 8,
-        DontSaveInBuild = 16,
-        DontUnloadUnusedAsset = 32,
-        DontSave = 52,
-        HideAndDontSave = 61
-    }
-
     public enum FindObjectsSortMode
     {
         None,
@@ -41,8 +27,6 @@ namespace UnityEngine
 
         internal bool destroyed;
         internal bool destroyQueued;
-
-        public HideFlags hideFlags { get; set; }
 
         public virtual string name
         {
@@ -118,10 +102,6 @@ namespace UnityEngine
         public static T[] FindObjectsOfType<T>() where T : Object => FindObjectsOfType<T>(false);
 
         public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object => World.FindAll(typeof(T), includeInactive).Cast<T>().ToArray();
-
-        public static T FindFirstObjectByType<T>() where T : Object => FindObjectsOfType<T>(false).FirstOrDefault();
-
-        public static T FindFirstObjectByType<T>(FindObjectsInactive findObjectsInactive) where T : Object => FindObjectsOfType<T>(findObjectsInactive == FindObjectsInactive.Include).FirstOrDefault();
 
         public static T FindAnyObjectByType<T>() where T : Object => FindObjectsOfType<T>(false).FirstOrDefault();
 

@@ -12,6 +12,5 @@ namespace UnityEngine
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; internal set; }
         public static float realtimeSinceStartup => (float)StandIn.Host.RealTime.Elapsed.TotalSeconds;
-        public static float timeSinceLevelLoad => time;
     }
 }
