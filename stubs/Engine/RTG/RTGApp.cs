@@ -28,8 +28,6 @@ namespace RTG
 
         public FocusCameraSettings Settings => settings;
 
-        public Camera TargetCamera => targetCamera;
-
         public void SetTargetCamera(Camera camera) => targetCamera = camera;
     }
 

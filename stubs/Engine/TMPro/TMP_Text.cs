@@ -134,7 +134,6 @@ namespace TMPro
 
         public string GetLinkID() => linkId;
 
-        public string GetLinkText() => linkText;
     }
 
     public static class TMP_TextUtilities
