@@ -186,13 +186,6 @@ namespace Example
             SceneManagement.GizmoManager = GizmoManager;
         }
 
-        private static T Child<T>(Transform parent, string name) where T : Component
-        {
-            var child = new GameObject(name);
-            child.transform.SetParent(parent, false);
-            return child.AddComponent<T>();
-        }
-
         private static Toggle Toggle(Transform parent, string name, ToggleGroup group)
         {
             Toggle toggle = Child<Toggle>(parent, name);

@@ -141,6 +141,8 @@ namespace Example
             box.MessageParent = box.gameObject.AddComponent<Image>();
         }
 
+        private static T Child<T>(Transform parent, string name) where T : Component => Child<T>(parent.gameObject, name);
+
         private static T Child<T>(GameObject parent, string name) where T : Component
         {
             var child = new GameObject(name, typeof(RectTransform));
