@@ -37,6 +37,17 @@ namespace Tests
             Host.RunUntil(() => reply.IsCompleted && World.Slider.value == 100f && !World.Progress.gameObject.activeSelf);
         }
 
+        /// <summary>Starts the city as Login does once it has the wallet's token, without the
+        /// browser round trip, and runs frames until the city has started.</summary>
+        protected void StartCityAs(string wallet)
+        {
+            World.BuildScenes();
+            Host.Frame();
+            World.Token.SetToken(wallet);
+            World.GameSceneManager.StartCity();
+            Host.RunUntil(() => World.Slider.value == 100f && !World.Progress.gameObject.activeSelf);
+        }
+
         protected global::Server.Store Store => global::Server.ServerApp.Store(Server);
 
         public void Dispose()

@@ -34,11 +34,7 @@ namespace Tests
         /// a physics step with the player at the spawn, outside block A1's loading collider.</summary>
         private void StartCity()
         {
-            World.BuildScenes();
-            Host.Frame();
-            World.Token.SetToken("alice");
-            World.GameSceneManager.StartCity();
-            Host.RunUntil(() => World.Slider.value == 100f && !World.Progress.gameObject.activeSelf);
+            StartCityAs("alice");
             Host.Frame();
         }
 

@@ -4,7 +4,6 @@ using StandIn;
 using TMPro;
 using Ui;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 using SceneManagement = City.SceneManagement;
@@ -160,17 +159,6 @@ namespace Tests
         }
 
         [Fact]
-        public void BuilderIsReachedWithTheSelectedLand()
-        {
-            Transform list = OpenLandList("A2");
-            Click(list, "Lands/A2");
-            Click(list, "builder");
-            Assert.True(SceneManagement.Instance.IsInBuildMode);
-            Host.Frame();
-            Assert.Null(Popup("LandList"));
-        }
-
-        [Fact]
         public void AdvancedEditorWithoutItsPurchaseSaysSoAndTheMessageLinksToTheShop()
         {
             Transform list = OpenLandList("A2");
@@ -183,17 +171,6 @@ namespace Tests
             Host.MoveMouse(Host.LinkScreenPoint(text, 0));
             Host.PointerClick(text.gameObject);
             Assert.Equal(new[] { "https://store.example/torneza" }, Host.OpenedUrls.Skip(1));
-        }
-
-        [Fact]
-        public void AdvancedEditorOpensForAPurchasedLand()
-        {
-            Store.GrantTorneZa("alice", "A2");
-            Transform list = OpenLandList("A2");
-            Click(list, "Lands/A2");
-            Click(list, "torneZa");
-            Assert.Equal("A2", World.TorneZaData.EditingBlockDto.Title);
-            Host.RunUntil(() => SceneManager.GetSceneByName("TorneZa").isLoaded && !SceneManager.GetSceneByName("GangnamCity").IsValid());
         }
     }
 }

@@ -37,11 +37,7 @@ namespace Tests
         private void StartBoth()
         {
             World.AvatarDetailPack.AvatarDetails.Add(Dressed());
-            World.BuildScenes();
-            Host.Frame();
-            World.Token.SetToken("alice");
-            World.GameSceneManager.StartCity();
-            Host.RunUntil(() => World.Slider.value == 100f && !World.Progress.gameObject.activeSelf);
+            StartCityAs("alice");
             player = GameObject.Find("Player");
 
             bob = CityWorld.CreateAssets(Root);

@@ -38,11 +38,7 @@ namespace Tests
             foreach ((string type, string key, string value) in settings) stored[stored.FindIndex(s => s.Type == type && s.Key == key)] = new Srv.SettingDto(type, key, value);
             Store.GrantBlock(Wallet, BlockId);
             Store.GrantTorneZa(Wallet, BlockId);
-            World.BuildScenes();
-            Host.Frame();
-            World.Token.SetToken(Wallet);
-            World.GameSceneManager.StartCity();
-            Host.RunUntil(() => World.Slider.value == 100f && !World.Progress.gameObject.activeSelf);
+            StartCityAs(Wallet);
         }
 
         /// <summary>Opens the editor from the city's owned-land list (the build key's popup), C1 selected in it.</summary>
