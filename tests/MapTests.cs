@@ -92,14 +92,19 @@ namespace Tests
         }
 
         [Fact]
-        public void ListMapTeleportsToAPickedBlockOnceThePlaceIsUnpicked()
+        public void ListMapTeleportsToTheBlockPickedAfterAPlaceInAnotherZone()
         {
             Transform map = OpenMap("A2", 1, "ListMapButton").GetComponentInChildren<List.ListMap>().transform;
-            Click(map.Find("Zones").GetComponentsInChildren<List.ZoneItem>()[1].transform);
+            List.ZoneItem[] zoneRows = map.Find("Zones").GetComponentsInChildren<List.ZoneItem>();
+            Click(zoneRows[1].transform);
             Host.Frame();
             Click(map.Find("Lands/Fountain"));
-            Click(map.Find("Lands/F1"));
-            TeleportAndWait(map, new Vector3(200f, 0f, -18f));
+            Click(zoneRows[0].transform);
+            Host.Frame();
+            Click(map.Find("Lands/A2"));
+            Assert.Equal("A2 selected", map.Find("Actions/Selected").GetComponent<TextMeshProUGUI>().text);
+            TeleportAndWait(map, new Vector3(40f, 0f, -18f));
+            Assert.Equal(1, World.GameSceneManager.CurrentZoneId);
         }
 
         [Fact]

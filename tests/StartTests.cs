@@ -87,23 +87,33 @@ namespace Tests
         }
 
         [Fact]
-        public void SignInWithoutATokenStartsNothingAndFreesThePort()
+        public void SignInWithoutATokenStartsNothingAndLeavesTheLoginForAnotherTry()
         {
-            PressLogin();
-            Task<HttpResponseMessage> reply = Redirect("");
-            Host.RunUntil(() => reply.IsCompleted);
+            World.BuildScenes();
+            Host.Frame();
+            foreach (string failing in new[] { "", "?token=" })
+            {
+                int opened = Host.OpenedUrls.Count;
+                Assert.True(Host.ClickButton(World.LoginButton));
+                Host.RunUntil(() => Host.OpenedUrls.Count == opened + 1);
+                Task<HttpResponseMessage> reply = Redirect(failing);
+                Host.RunUntil(() => reply.IsCompleted);
 
-            Assert.Equal(400, (int)reply.Result.StatusCode);
-            Host.Frames(10);
-            Assert.False(SceneManager.GetSceneByName("GangnamCity").IsValid());
-            Assert.Equal("", World.Token.Token);
+                Assert.Equal(400, (int)reply.Result.StatusCode);
+                Assert.Equal("{\"Status\":400,\"Message\":\"failed\"}", reply.Result.Content.ReadAsStringAsync().Result);
+                Host.Frames(10);
+                Assert.False(SceneManager.GetSceneByName("GangnamCity").IsValid());
+                Assert.Equal("", World.Token.Token);
+                Assert.True(World.Login.gameObject.activeInHierarchy);
+            }
 
-            World.Login.gameObject.SetActive(true);
-            Host.ClickButton(World.LoginButton);
-            Host.RunUntil(() => Host.OpenedUrls.Count == 2);
+            Assert.True(Host.ClickButton(World.LoginButton));
+            Host.RunUntil(() => Host.OpenedUrls.Count == 3);
             Task<HttpResponseMessage> second = Redirect("?token=bob");
-            Host.RunUntil(() => second.IsCompleted);
+            Host.RunUntil(() => second.IsCompleted && Loaded("GangnamCity"));
             Assert.Equal(200, (int)second.Result.StatusCode);
+            Assert.Equal("bob", World.Token.Token);
+            Assert.False(World.Login.gameObject.activeSelf);
         }
 
         [Fact]

@@ -59,8 +59,8 @@ namespace Main
             var status = 400;
             var token = "";
             
-            // Without a token parameter the reply is a 400 and the game does not start.
-            if (parameters.HasKeys() && parameters.AllKeys.Contains("token"))
+            // Without a token, or with an empty one, the reply is a 400 and the game does not start.
+            if (!string.IsNullOrEmpty(parameters.Get("token")))
             {
                 token = parameters.Get("token");
                 responseString = JsonSerializer.Serialize(new
@@ -90,12 +90,12 @@ namespace Main
             // Stopped after the reply so the port is free for another attempt.
             listener.Stop();
 
-            gameObject.SetActive(false);
             spinner.Close();
 
-            // An empty token also counts as failure and leaves the login screen hidden.
+            // Only a sign-in with a token hides the login screen; otherwise it stays for another attempt.
             if (!string.IsNullOrEmpty(token))
             {
+                gameObject.SetActive(false);
                 belvevikToken.SetToken(token);
                 gameSceneManager.StartCity();
             }

@@ -36,6 +36,7 @@ namespace Ui.Map.ListMap
         public void OnLandSelect(BlockDto blockDto)
         {
             selectedBlockDto = blockDto;
+            selectedSpecialPlace = null;
             if (blockNameShow != null)
                 blockNameShow.text = $"{blockDto.Title} selected";
         }
@@ -46,8 +47,8 @@ namespace Ui.Map.ListMap
         }
 
         /// <summary>
-        /// A selected special place takes priority over a selected land, because neither selection
-        /// is ever cleared. The map menu is toggled shut before the teleport is awaited.
+        /// Goes to what was picked last: a land pick clears the special place. The map menu is
+        /// toggled shut before the teleport is awaited.
         /// </summary>
         public async UniTaskVoid Teleport()
         {
