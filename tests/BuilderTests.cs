@@ -53,6 +53,13 @@ namespace Tests
             return World.Blocks.GetBlockDetail(blockId);
         }
 
+        /// <summary>Turns the builder camera, which starts looking down at the block, level along the world's forward.</summary>
+        private void LookLevel()
+        {
+            Transform camera = World.BuilderCamera.transform;
+            Host.PerformAction("CameraLook", new Vector2(-camera.eulerAngles.y, camera.eulerAngles.x));
+        }
+
         private void Press(KeyControl key)
         {
             Host.Press(key);
@@ -65,11 +72,13 @@ namespace Tests
         public void BuilderButtonSwitchesToBuildModeAndEPressedTwiceLeaves()
         {
             StartCity();
-            BlockDetail block = OpenBuilder("A1");
+            BlockDetail block = OpenBuilder("B1");
 
             Assert.Equal(block.TeleportPosition.position, GameObject.Find("Player").transform.position);
             Assert.False(block.ConstructionViewer.gameObject.activeSelf);
-            Assert.Equal(block.transform.position + new Vector3(2f, 5f, 2f), World.BuilderCamera.transform.position);
+            Transform camera = World.BuilderCamera.transform;
+            Assert.Equal(block.transform.position + new Vector3(2f, 5f, 2f), camera.position);
+            Near((block.transform.position - camera.position).normalized, camera.forward);
             Assert.Same(block.BuilderCollider, World.BuilderCamera.BlockBound);
             Assert.False(World.PlayMode.activeSelf);
             Assert.True(World.SceneManagement.IsInBuildMode && MonoSingleton<RTGApp>.Get.IsPluginActive);
@@ -82,7 +91,7 @@ namespace Tests
             Assert.False(World.BuildMode.activeSelf);
             Assert.True(World.PlayMode.activeSelf && block.ConstructionViewer.gameObject.activeSelf);
             Assert.False(World.SceneManagement.IsInBuildMode || MonoSingleton<RTGApp>.Get.IsPluginActive);
-            Assert.Null(Store.GetConstruction("A1"));
+            Assert.Null(Store.GetConstruction("B1"));
         }
 
         [Fact]
@@ -139,6 +148,7 @@ namespace Tests
         {
             StartCity();
             BlockDetail block = OpenBuilder("A1");
+            LookLevel();
             GameObject kiosk = Place(1, 0);
             Camera camera = World.GizmoManager.BuilderCamera;
             Vector3 start = kiosk.transform.position;
@@ -178,6 +188,7 @@ namespace Tests
         {
             StartCity();
             OpenBuilder("A1");
+            LookLevel();
             Transform camera = World.BuilderCamera.transform;
 
             Host.PerformAction("CameraMovement", new Vector2(0f, 1f));
@@ -210,6 +221,7 @@ namespace Tests
         {
             StartCity();
             BlockDetail block = OpenBuilder("A1");
+            LookLevel();
             GameObject kiosk = Place(1, 0);
             Host.PerformAction("Duplicate");
             GameObject copy = World.GizmoManager.SelectedObject.gameObject;
@@ -286,7 +298,12 @@ namespace Tests
 
             var asset = Store.Assets(Wallet, new[] { "A1" }).Single();
             Assert.Equal(glb, Store.FileBytes(asset.UniqueId, "model.glb"));
-            Assert.Contains(Models(), m => m.GameObject == model && m.ModelUniqueId == asset.UniqueId);
+            Assert.Equal(asset.UniqueId, Models().Single(m => m.GameObject == model).ModelUniqueId);
+
+            Press(Keyboard.current.gKey);
+            Host.RunUntil(() => !World.SceneManagement.IsInBuildMode);
+            Assert.Equal(asset.UniqueId, Store.GetConstruction("A1").Buildings.Single().ModelUniqueId);
+            Assert.Equal(glb, Store.FileBytes(asset.UniqueId, "model.glb"));
         }
 
         [Theory]

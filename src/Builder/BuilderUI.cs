@@ -246,6 +246,14 @@ namespace Builder
         /// </summary>
         public void AddModel(GameObject model, string modelUniqueId = "must-upload")
         {
+            // A model already in the list only takes the new id, so it is never listed twice.
+            BuildingDtoWithGameObject listed = Models.FirstOrDefault(x => x.GameObject == model);
+            if (listed != null)
+            {
+                listed.ModelUniqueId = modelUniqueId;
+                return;
+            }
+
             int buildingLimit = settingApi.GetSetting("Construction", "MaxBuildingLimit", 2000);
             if (Models.Count >= buildingLimit)
             {

@@ -60,9 +60,10 @@ namespace City
             await teleportManager.ToBlock(block);
             BlockDetail blockDetail = builderData.EditingBlockDetail;
             blockDetail.HideConstructionsAndModels();
-            // The build camera starts 2 units off each side and 5 above the block and is kept
-            // inside the block's collider.
+            // The build camera starts 2 units off each side and 5 above the block, looking at it, and
+            // is kept inside the block's collider.
             GizmoManager.BuilderCameraMovment.InitialePlace = blockDetail.transform.position + new UnityEngine.Vector3(2, 5, 2);
+            GizmoManager.BuilderCameraMovment.transform.position = GizmoManager.BuilderCameraMovment.InitialePlace;
             GizmoManager.BuilderCameraMovment.transform.LookAt(blockDetail.transform);
             GizmoManager.BuilderCameraMovment.BlockBound = blockDetail.BuilderCollider;
             teleportManager.ChangePosition(blockDetail.TeleportPosition.position);
