@@ -83,7 +83,8 @@ namespace Example
             world.BuilderModelPacks = Host.CreateAsset<BuilderModelPacks>(("Packs", new[]
             {
                 Host.CreateAsset<BuilderModelPack>(("PackageId", "basic"), ("PackageName", "Basic"), ("Models", new[] { Model("box", "Box", placeholder) })),
-                Host.CreateAsset<BuilderModelPack>(("PackageId", "street"), ("PackageName", "Street"), ("Models", new[] { Model("kiosk", "Kiosk", Host.Prefab("Kiosk", root => Cube(root, new Vector3(2f, 3f, 2f)))), Model("bench", "Bench", Host.Prefab("Bench", root => Cube(root, new Vector3(2f, 1f, 1f)))) }))
+                Host.CreateAsset<BuilderModelPack>(("PackageId", "street"), ("PackageName", "Street"), ("Models", new[] { Model("kiosk", "Kiosk", Host.Prefab("Kiosk", root => Cube(root, new Vector3(2f, 3f, 2f)))), Model("bench", "Bench", Host.Prefab("Bench", root => Cube(root, new Vector3(2f, 1f, 1f)))) })),
+                Host.CreateAsset<BuilderModelPack>(("PackageId", "signs"), ("PackageName", "Signs"), ("Models", new[] { Model("sign", "sign", Host.Prefab("Sign", root => Cube(root, Vector3.one))) }))
             }));
             world.ConstructionsLoader = Host.CreateAsset<ConstructionsLoader>(("loadObjectPerFrameCount", 5), ("gLTFastDeferAgent", world.DeferAgent), ("builderModelPacks", world.BuilderModelPacks),
                 ("gameSceneManager", world.GameSceneManager), ("blocks", world.Blocks), ("scaleDivider", Vector3.one));
@@ -204,7 +205,8 @@ namespace Example
         private BlockDetail BuildBlock(BlockDto block)
         {
             var detail = new GameObject(block.Title).AddComponent<BlockDetail>();
-            detail.transform.position = Utilities.ToUnityVector3(block.Position);
+            // Block data is right-handed, as the advanced editor reads it: z is negated.
+            detail.transform.position = Vector3.Scale(Utilities.ToUnityVector3(block.Position), new Vector3(1f, 1f, -1f));
             detail.transform.rotation = Utilities.RightHandToLeftHand(Utilities.ToUnityVector3(block.Rotation) * Mathf.Rad2Deg);
             var teleport = new GameObject("TeleportPosition").transform;
             teleport.SetParent(detail.transform, false);

@@ -101,8 +101,8 @@ namespace Tests
             BlockDetail block = OpenBuilder("B1");
 
             Tab[] tabs = World.LibraryTabs.Items.Keys.ToArray();
-            Assert.Equal(new[] { "Basic", "Street" }, tabs.Select(t => t.Label.text));
-            Assert.Equal(new[] { 1, 2 }, World.LibraryTabs.Items.Values.Select(v => v.GetComponent<ViewBox>().Items.Count(i => i.Icon.sprite != null)));
+            Assert.Equal(new[] { "Basic", "Street", "Signs" }, tabs.Select(t => t.Label.text));
+            Assert.Equal(new[] { 1, 2, 1 }, World.LibraryTabs.Items.Values.Select(v => v.GetComponent<ViewBox>().Items.Count(i => i.Icon.sprite != null)));
             Assert.True(tabs[0].Toggle.isOn && tabs[0].Content.activeSelf && !tabs[1].Content.activeSelf);
 
             GameObject kiosk = Place(1, 0);

@@ -19,7 +19,7 @@ using Srv = Server;
 
 namespace Tests
 {
-    /// <summary>The advanced editor on block C1 (group 3, at 40, 0, 40), owned by alice.</summary>
+    /// <summary>The advanced editor on block C1 (group 3, at 40, 0, 40 in Blocks.json, so at 40, 0, -40 in the world), owned by alice.</summary>
     public class TorneZaTests : CityTest
     {
         private const string Wallet = "alice", BlockId = "C1";
@@ -107,6 +107,8 @@ namespace Tests
         private bool Invalid(BuildableObject piece) => piece.GetComponentInChildren<Renderer>().sharedMaterial == World.BuildableObjectReferences.InvalidBuildMaterial;
 
         private static bool IsSelected(BuildableObject piece) => piece.GetComponentInChildren<Renderer>().gameObject.layer == LayerMask.NameToLayer("BuilderSelectedModel");
+
+        private static Vector3 Position(Srv.BuildingDto building) => new Vector3(building.Position.X, building.Position.Y, building.Position.Z);
 
         private static void Near(Vector3 expected, Vector3 actual) => Assert.True((expected - actual).magnitude < 1e-3f, expected + " vs " + actual);
 
@@ -427,22 +429,33 @@ namespace Tests
         {
             OpenEditor();
             Place(At(2f, -3f));
+            Pick(1);
+            Point(At(5f, 20.9f, 3f));
+            Click();
             LoadFile(GlbFile("house.glb"));
             Host.ClickButton(Editor.Save);
             Host.RunUntil(() => SceneManager.GetSceneByName("Zone1").isLoaded && !World.Progress.gameObject.activeSelf);
 
             string uniqueId = Assets.Single().UniqueId;
             List<Srv.BuildingDto> saved = Store.GetConstruction(BlockId).Buildings;
-            Assert.Equal(("box", "basic", null), (saved[0].ModelId, saved[0].PackageId, saved[0].ModelUniqueId));
-            Near(At(2f, -3f), new Vector3(saved[0].Position.X, saved[0].Position.Y, saved[0].Position.Z));
-            Assert.Equal((null, null, uniqueId), (saved[1].ModelId, saved[1].PackageId, saved[1].ModelUniqueId));
-            ConstructionViewer viewer = UnityEngine.Object.FindObjectsOfType<BlockDetail>().Single(b => b.BlockId == BlockId).ConstructionViewer;
-            viewer.Reload().Forget();
-            Host.RunUntil(() => viewer.transform.childCount == 2 && viewer.GetComponentInChildren<MeshFilter>() != null);
+            Assert.Equal(new (string, string, string)[] { ("box", "basic", null), ("sign", "signs", null), (null, null, uniqueId) }, saved.Select(b => (b.ModelId, b.PackageId, b.ModelUniqueId)));
+            Near(At(2f, -3f), Position(saved[0]));
+            BlockDetail block = UnityEngine.Object.FindObjectsOfType<BlockDetail>().Single(b => b.BlockId == BlockId);
+            block.ConstructionViewer.Reload().Forget();
+            Host.RunUntil(() => block.ConstructionViewer.transform.childCount == 3 && block.ConstructionViewer.GetComponentInChildren<MeshFilter>() != null);
+            // The city's block and the editor's ground (at Centre, unturned) give every model one place in the block's frame.
+            Assert.Equal(new[] { "Placeholder(Clone)", "Sign(Clone)" }, block.ConstructionViewer.transform.Cast<Transform>().Take(2).Select(t => t.name));
+            foreach ((Srv.BuildingDto building, Transform model) in saved.Zip(block.ConstructionViewer.transform.Cast<Transform>()))
+            {
+                Near(Position(building) - Centre, block.transform.InverseTransformPoint(model.position));
+            }
 
             OpenFromTheLandList();
             Host.RunUntil(() => World.ObjectsInScene.UploadedModels.Count == 1);
-            Near(At(2f, -3f), World.ObjectsInScene.Models.Single().BuildableObject.transform.position);
+            foreach ((Srv.BuildingDto building, TorneZa.Data.ModelToBuildableObjectMap model) in saved.Zip(World.ObjectsInScene.Models))
+            {
+                Near(Position(building), model.BuildableObject.transform.position);
+            }
             Assert.Equal(uniqueId, World.ObjectsInScene.UploadedModels.Values.Single().UploadedModelDto.UniqueId);
             Assert.NotNull(World.ObjectsInScene.UploadedModels.Values.Single().ModelObject.GetComponentInChildren<MeshFilter>());
         }
