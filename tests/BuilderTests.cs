@@ -221,7 +221,6 @@ namespace Tests
         {
             StartCity();
             BlockDetail block = OpenBuilder("A1");
-            LookLevel();
             GameObject kiosk = Place(1, 0);
             Host.PerformAction("Duplicate");
             GameObject copy = World.GizmoManager.SelectedObject.gameObject;

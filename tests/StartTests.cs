@@ -89,13 +89,9 @@ namespace Tests
         [Fact]
         public void SignInWithoutATokenStartsNothingAndLeavesTheLoginForAnotherTry()
         {
-            World.BuildScenes();
-            Host.Frame();
+            PressLogin();
             foreach (string failing in new[] { "", "?token=" })
             {
-                int opened = Host.OpenedUrls.Count;
-                Assert.True(Host.ClickButton(World.LoginButton));
-                Host.RunUntil(() => Host.OpenedUrls.Count == opened + 1);
                 Task<HttpResponseMessage> reply = Redirect(failing);
                 Host.RunUntil(() => reply.IsCompleted);
 
@@ -105,10 +101,12 @@ namespace Tests
                 Assert.False(SceneManager.GetSceneByName("GangnamCity").IsValid());
                 Assert.Equal("", World.Token.Token);
                 Assert.True(World.Login.gameObject.activeInHierarchy);
+
+                int opened = Host.OpenedUrls.Count;
+                Assert.True(Host.ClickButton(World.LoginButton));
+                Host.RunUntil(() => Host.OpenedUrls.Count == opened + 1);
             }
 
-            Assert.True(Host.ClickButton(World.LoginButton));
-            Host.RunUntil(() => Host.OpenedUrls.Count == 3);
             Task<HttpResponseMessage> second = Redirect("?token=bob");
             Host.RunUntil(() => second.IsCompleted && Loaded("GangnamCity"));
             Assert.Equal(200, (int)second.Result.StatusCode);
