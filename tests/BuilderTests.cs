@@ -184,6 +184,19 @@ namespace Tests
         }
 
         [Fact]
+        public void AMoveHandleGrabbedOffTheModelsCentreMovesItByThePointersTravel()
+        {
+            StartCity();
+            OpenBuilder("A1");
+            LookLevel();
+            GameObject kiosk = Place(1, 0);
+            Vector3 start = kiosk.transform.position;
+
+            DragHandle(World.MoveHandle, World.GizmoManager.BuilderCamera.WorldToScreenPoint(start + new Vector3(3f, 0f, 0f)), grab: new Vector3(1f, 0f, 0f));
+            Assert.Equal(start + new Vector3(2f, 0f, 0f), kiosk.transform.position);
+        }
+
+        [Fact]
         public void BuilderCameraMovesLooksZoomsAndDragsInsideItsBound()
         {
             StartCity();
@@ -360,9 +373,10 @@ namespace Tests
             return World.BuiltModels.childCount > before ? World.BuiltModels.GetChild(before).gameObject : null;
         }
 
-        /// <summary>Presses a handle, moves the pointer to a screen point or drags it by a delta, lets a frame run and releases.</summary>
-        private static void DragHandle(GameObject handle, Vector3? screen, Vector2 delta = default)
+        /// <summary>Presses a handle with the pointer on it (grab away from its centre), moves the pointer to a screen point or drags it by a delta, lets a frame run and releases.</summary>
+        private void DragHandle(GameObject handle, Vector3? screen, Vector2 delta = default, Vector3 grab = default)
         {
+            Host.MoveMouse(World.GizmoManager.BuilderCamera.WorldToScreenPoint(handle.transform.position + grab));
             Host.PointerDown(handle);
             Host.StartAction("ClickPosition");
             if (screen != null) Host.PerformAction("ClickPosition", new Vector2(screen.Value.x, screen.Value.y));

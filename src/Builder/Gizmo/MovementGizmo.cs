@@ -165,7 +165,7 @@ namespace Builder.Gizmo
             {
                 return;
             }
-            Vector3 newPoint = gizmoManager.BuilderCamera.ScreenToWorldPoint(mousePosition);
+            Vector3 newPoint = gizmoManager.BuilderCamera.ScreenToWorldPoint(mousePosition) + offset;
             // Axes that are not enabled keep the value from the press, so the target only slides
             // on the enabled axes.
             newPoint.x = XAxis == true ? newPoint.x : targetStartPosition.x;
