@@ -24,9 +24,12 @@ namespace Builder.Gizmo
             }
             foreach (GameObject root in gameObject.scene.GetRootGameObjects())
             {
-                ExecuteEvents.ExecuteHierarchy(root, null, delegate (ISelectableObject x, BaseEventData y) {
-                    x.OnObjectSelected(this);
-                });
+                foreach (Transform child in root.GetComponentsInChildren<Transform>())
+                {
+                    ExecuteEvents.Execute(child.gameObject, null, delegate (ISelectableObject x, BaseEventData y) {
+                        x.OnObjectSelected(this);
+                    });
+                }
             }
         }
 
