@@ -358,6 +358,27 @@ namespace Tests
             Assert.Equal(asset.UniqueId, Store.Assets(Wallet, new[] { "A1" }).Single().UniqueId);
         }
 
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void ACopyOfAModelToUploadIsSavedWithItsFile(bool uploadButton)
+        {
+            StartCity();
+            OpenBuilder("A1");
+            PickGlb("model.glb");
+            Host.ClickObject(World.FilePickAndLoad.Model);
+            Host.PerformAction("Duplicate");
+            if (uploadButton)
+            {
+                Host.ClickButton(World.FileUploader.GetComponent<Button>());
+                Host.RunUntil(() => MessageBox.Instance.Text.text.StartsWith("Your model uploaded successfully"));
+            }
+
+            Press(Keyboard.current.gKey);
+            Host.RunUntil(() => !World.SceneManagement.IsInBuildMode);
+            Assert.Equal(2, Store.GetConstruction("A1").Buildings.Count(b => b.ModelUrl != null));
+        }
+
         private static void Near(Vector3 expected, Vector3 actual) => Assert.True((expected - actual).magnitude < 1e-3f, expected + " != " + actual);
 
         /// <summary>Opens a library tab and chooses one of its models, with the pointer in the middle of the screen.</summary>

@@ -246,11 +246,16 @@ namespace Builder
         /// </summary>
         public void AddModel(GameObject model, string modelUniqueId = "must-upload")
         {
-            // A model already in the list only takes the new id, so it is never listed twice.
+            // A model already in the list only takes the new id, so it is never listed twice; its
+            // copies hold the same file under the same id and take the new id too.
             BuildingDtoWithGameObject listed = Models.FirstOrDefault(x => x.GameObject == model);
             if (listed != null)
             {
-                listed.ModelUniqueId = modelUniqueId;
+                string heldId = listed.ModelUniqueId;
+                foreach (BuildingDtoWithGameObject held in Models.Where(x => x.ModelUniqueId == heldId))
+                {
+                    held.ModelUniqueId = modelUniqueId;
+                }
                 return;
             }
 
@@ -299,8 +304,8 @@ namespace Builder
         }
 
         /// <summary>
-        /// The copy takes model and pack ids but no unique id, so a copy of an uploaded file is not
-        /// tied to it.
+        /// The copy takes the model, pack and unique ids, so a copy of an uploaded file is saved
+        /// with that file.
         /// </summary>
         public void Duplicate()
         {
@@ -311,6 +316,7 @@ namespace Builder
             {
                 ModelId = oldModel.ModelId,
                 PackageId = oldModel.PackageId,
+                ModelUniqueId = oldModel.ModelUniqueId,
                 GameObject = newGameObject.gameObject
             });
             SceneManagement.Instance?.GizmoManager.ObjectAdded(newGameObject);
@@ -362,8 +368,8 @@ namespace Builder
                 return;
             }
 
-            // Only the first "must-upload" entry gets the new id; the upload then replaces all
-            // files for this block.
+            // Every "must-upload" entry holds the one picked file (copies included) and gets the
+            // new id; the upload then replaces all files for this block.
             bool uploadDidntDone = Models.Any(x => x.ModelUniqueId == "must-upload");
             if (uploadDidntDone) uploadDidntDone = !await UploadFile();
             if (uploadDidntDone)
@@ -440,7 +446,10 @@ namespace Builder
                 // false.
                 if (uploadStatus != null)
                 {
-                    Models.First(x => x.ModelUniqueId == "must-upload").ModelUniqueId = uniqueId;
+                    foreach (BuildingDtoWithGameObject model in Models.Where(x => x.ModelUniqueId == "must-upload"))
+                    {
+                        model.ModelUniqueId = uniqueId;
+                    }
                     return true;
                 }
                 else MessageBox.Instance.Show("Upload failed. please try again latter.", 5);
