@@ -258,14 +258,19 @@ namespace Tests
         }
 
         [Fact]
-        public void PlacingAndSavingAreRefusedOverTheLimitAndSavingOutsideTheBlock()
+        public void PlacingAndDuplicatingAreRefusedAtTheLimitAndSavingOverItAndOutsideTheBlock()
         {
+            // Two kiosks stored before the limit became one.
+            var stored = new global::Server.BuildingDto("kiosk", "street", null, null, new(0f, 0.3f, 0f), new(0f, 0f, 0f), new(1f, 1f, 1f));
+            Store.SaveConstruction(new global::Server.ConstructionDto("A1", new() { stored, stored }));
             StartCity(("Construction", "MaxBuildingLimit", "1"));
             OpenBuilder("A1");
-            GameObject kiosk = Place(1, 0);
+            GameObject kiosk = World.BuiltModels.GetChild(1).gameObject;
             Place(1, 1);
             Assert.Equal("You have used all the objects you are allowed to use.", MessageBox.Instance.Text.text);
+            Host.ClickObject(World.BuiltModels.GetChild(0).gameObject);
             Host.PerformAction("Duplicate");
+            Assert.Equal(2, Models().Count);
 
             Press(Keyboard.current.gKey);
             Assert.Equal("you exceed building count limit. 2/1", MessageBox.Instance.Text.text);
@@ -278,7 +283,7 @@ namespace Tests
 
             Assert.StartsWith("your building is out of your block borders.", MessageBox.Instance.Text.text);
             Assert.True(World.SceneManagement.IsInBuildMode);
-            Assert.Null(Store.GetConstruction("A1"));
+            Assert.Equal(2, Store.GetConstruction("A1").Buildings.Count);
         }
 
         [Theory]

@@ -305,11 +305,18 @@ namespace Builder
 
         /// <summary>
         /// The copy takes the model, pack and unique ids, so a copy of an uploaded file is saved
-        /// with that file.
+        /// with that file. Same object limit as placing.
         /// </summary>
         public void Duplicate()
         {
             if (SceneManagement.Instance?.GizmoManager.SelectedObject == null) return;
+            int buildingLimit = settingApi.GetSetting("Construction", "MaxBuildingLimit", 2000);
+            if (Models.Count >= buildingLimit)
+            {
+                MessageBox.Instance.Show("You have used all the objects you are allowed to use.", 2);
+                return;
+            }
+
             GameObject newGameObject = Instantiate(SceneManagement.Instance?.GizmoManager.SelectedObject.gameObject, SceneManagement.Instance?.GizmoManager.SelectedObject.transform.parent);
             BuildingDtoWithGameObject oldModel = Models.First(x => x.GameObject == SceneManagement.Instance?.GizmoManager.SelectedObject.gameObject);
             Models.Add(new BuildingDtoWithGameObject()
