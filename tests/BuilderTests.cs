@@ -384,6 +384,21 @@ namespace Tests
             Assert.Equal(2, Store.GetConstruction("A1").Buildings.Count(b => b.ModelUrl != null));
         }
 
+        [Fact]
+        public void SavingBeforeTheStoredUploadedModelHasLoadedKeepsIt()
+        {
+            StartCity();
+            BlockDetail block = OpenBuilder("A1");
+            PickGlb("model.glb");
+            Press(Keyboard.current.gKey);
+            Host.RunUntil(() => block.ConstructionViewer.GetComponentsInChildren<MeshFilter>().Length == 1);
+
+            OpenBuilder("A1");
+            Press(Keyboard.current.gKey);
+            Host.RunUntil(() => !World.SceneManagement.IsInBuildMode);
+            Assert.NotNull(Store.GetConstruction("A1").Buildings.Single().ModelUrl);
+        }
+
         private static void Near(Vector3 expected, Vector3 actual) => Assert.True((expected - actual).magnitude < 1e-3f, expected + " != " + actual);
 
         /// <summary>Opens a library tab and chooses one of its models, with the pointer in the middle of the screen.</summary>

@@ -44,6 +44,8 @@ namespace Builder
         [SerializeField, FormerlySerializedAs("BuilderModels")] private BuilderModelPack[] builderModels;
 
         private bool isSaving;
+        // Uploaded models of the stored layout still loading; Save waits for them.
+        private int loadingModels;
 
         [SerializeField, FormerlySerializedAs("Models")] private List<BuildingDtoWithGameObject> Models = new();
         [SerializeField] private InputAction delete;
@@ -112,8 +114,10 @@ namespace Builder
 
                             // Loaded asynchronously, so these objects reach Models after OnEnable
                             // has returned.
+                            loadingModels++;
                             Utilities.LoadModelFromUrlGLTFast(modelsParent, building, gLTFastDeferAgent).ContinueWith((GameObject model) =>
                             {
+                                loadingModels--;
                                 if (model == null)
                                 {
                                     return;
@@ -338,6 +342,7 @@ namespace Builder
 
             lastSpinner = Instantiate(spinnerPopup, this.transform);
             lastSpinner.Open();
+            await UniTask.WaitUntil(() => loadingModels == 0);
 
             int buildingLimit = settingApi.GetSetting("Construction", "MaxBuildingLimit", 2000);
             // Uses > while placing uses >=, so a list already at the limit can still be saved.
