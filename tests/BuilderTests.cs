@@ -399,6 +399,22 @@ namespace Tests
             Assert.NotNull(Store.GetConstruction("A1").Buildings.Single().ModelUrl);
         }
 
+        [Fact]
+        public void AFilePickedBeforeLeavingTheBuilderIsNotUploadedOnComingBack()
+        {
+            StartCity();
+            OpenBuilder("A1");
+            PickGlb("model.glb");
+            Press(Keyboard.current.eKey);
+            Press(Keyboard.current.eKey);
+            OpenBuilder("A1");
+
+            Host.ClickButton(World.FileUploader.GetComponent<Button>());
+            Host.Frames(5);
+            Assert.Equal("load a file first, then upload.", MessageBox.Instance.Text.text);
+            Assert.Empty(Store.Assets(Wallet, new[] { "A1" }));
+        }
+
         private static void Near(Vector3 expected, Vector3 actual) => Assert.True((expected - actual).magnitude < 1e-3f, expected + " != " + actual);
 
         /// <summary>Opens a library tab and chooses one of its models, with the pointer in the middle of the screen.</summary>

@@ -30,11 +30,13 @@ namespace Builder.CompleteModel
             fileLoadButton.onClick.AddListener(UniTask.UnityAction(LoadModelGLTFast));
         }
         /// <summary>
-        /// Each time this is enabled, any earlier preview is cleared and the parent is moved onto
-        /// the block being edited.
+        /// Each time this is enabled, any earlier preview and its file are cleared and the parent is
+        /// moved onto the block being edited.
         /// </summary>
         private void OnEnable()
         {
+            ModelBytes = null;
+            Model = null;
             modelParent.transform.position = currentEditingBlock.transform.position;
             foreach (Transform t in modelParent.transform)
             {
