@@ -78,6 +78,7 @@ namespace Builder.CompleteModel
             catch (System.Exception ex)
             {
                 Debug.LogException(ex);
+                Ui.MessageBox.Instance.Show("Upload failed. please try again latter.", 5);
             }
             // Reached after both success and a caught exception, so the spinner always closes.
             spinner.Close();

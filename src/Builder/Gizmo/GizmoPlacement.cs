@@ -39,9 +39,9 @@ namespace Builder.Gizmo
 			}
 
 			var distanceFromCameraToGizmo = (GizmoCamera.transform.position - gameObject.transform.position).magnitude;
-			var screenAspectRatio = Screen.width / Screen.height;
-			// Gizmo scale grows with distance so it keeps roughly the same size on screen; the
-			// aspect ratio uses integer division, so 1920 by 1080 gives 1.
+			var screenAspectRatio = (float)Screen.width / Screen.height;
+			// Gizmo scale grows with distance so it keeps roughly the same size on screen, and with
+			// the aspect ratio, so 1920 by 1080 gives 1.78.
 			gameObject.transform.localScale = Vector3.one * screenAspectRatio * distanceFromCameraToGizmo / 10;
 		}
 
@@ -123,7 +123,7 @@ namespace Builder.Gizmo
 
 		public bool CheckTargetCollideWithBounds()
 		{
-			return CheckCollideWithBounds(TargetCollider.bounds.center, TargetCollider.bounds.extents / 2, transform.rotation, "BuilderSelectedModelCollider");
+			return CheckCollideWithBounds(TargetCollider.bounds.center, TargetCollider.bounds.extents, transform.rotation, "BuilderSelectedModelCollider");
 		}
 
 		public bool CheckCollideWithBounds(Vector3 position, Vector3 extend, Quaternion rotation, string layerName)
