@@ -51,15 +51,15 @@ namespace City.Construction
         }
 
         /// <summary>
-        /// Requires SyncData to have run for zoneId, otherwise the indexer throws; a null answer
-        /// just removes the block.
+        /// Requires SyncData to have run for zoneId, otherwise the indexer throws; a null answer,
+        /// or one without a building list, just removes the block.
         /// </summary>
         public async UniTask SyncBlockData(int zoneId, string blockId)
         {
             var constructionDto = await gameApi.GetConstruction(blockId);
             ConstructionsDto[zoneId].RemoveAll(x => x.BlockId == blockId);
             BuildingsCount.RemoveAll(x => x.BlockId == blockId);
-            if (constructionDto == null) return;
+            if (constructionDto?.Buildings == null) return;
             ConstructionsDto[zoneId].Add(constructionDto);
             BuildingsCount.Add(new BuildingCountDto { BlockId = blockId, BuildingsCount = constructionDto.Buildings.Count });
         }
