@@ -57,8 +57,12 @@ namespace Ui.Map.GpsMap
         private void GenerateBlocks(int zoneId)
         {
             // This is a deferred query, so each Average call and the loop below each re-run the
-            // filter. If the zone has no blocks, Average throws before anything is drawn.
+            // filter. A zone with no blocks draws nothing, as Average would throw.
             IEnumerable<BlockDto> filteredBlocks = blocks.BlocksDto.Values.Where(x => Utilities.GroupIdToZoneId(x.Group) == zoneId);
+            if (!filteredBlocks.Any())
+            {
+                return;
+            }
 
             // This is the centroid of the zone's blocks. Subtracting it centres the layout on the
             // origin before the screen offset is applied.
@@ -110,6 +114,7 @@ namespace Ui.Map.GpsMap
         
         private void OnDisable()
         {
+            zoom.performed -= OnZoom;
             zoom.Disable();
         }
     }
