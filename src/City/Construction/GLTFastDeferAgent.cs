@@ -26,7 +26,7 @@ namespace City.Construction
 
         private IDeferAgent CreateDeferAgent()
         {
-            if (currentDeferAgent == null)
+            if (currentDeferAgent as Object == null)
             {
                 // The lock guards creation, but the null check happens before it, so two threads
                 // passing the check both search again.
