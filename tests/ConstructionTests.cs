@@ -91,6 +91,26 @@ namespace Tests
         }
 
         [Fact]
+        public void ABlockSyncWithNoBuildingListDropsTheBlock()
+        {
+            Save(Box(0f));
+            StartCity();
+            Store.SaveConstruction(new ServerConstruction("A1", null));
+            UniTask sync = World.Constructions.SyncBlockData(1, "A1");
+            Host.RunUntil(() => sync.Status != UniTaskStatus.Pending);
+            Assert.Equal(UniTaskStatus.Succeeded, sync.Status);
+            Assert.Null(World.Constructions.GetConstructionDto(1, "A1"));
+        }
+
+        [Fact]
+        public void TheDeferAgentIsMadeAgainOnceItsObjectIsDestroyed()
+        {
+            Object.Destroy(((Component)World.DeferAgent.DeferAgent).gameObject);
+            Host.Frame();
+            Assert.True((Component)World.DeferAgent.DeferAgent != null);
+        }
+
+        [Fact]
         public void AnUploadedModelLoadsByItsUrlWithMeshCollidersOnTheBuilderModelLayer()
         {
             Store.GrantBlock("alice", "A1");

@@ -140,5 +140,15 @@ namespace Tests
             Assert.Equal(2, World.GameSceneManager.CurrentZoneId);
             Assert.True((player.transform.forward - new Vector3(0f, 0f, -1f)).magnitude < 1e-4f);
         }
+
+        [Fact]
+        public void GpsMapZoomsOncePerPressAfterBeingHiddenAndShownAgain()
+        {
+            Transform map = OpenMap("F1", 1, "GpsMapButton").GetComponentInChildren<Gps.GpsMap>().transform;
+            map.gameObject.SetActive(false);
+            map.gameObject.SetActive(true);
+            Host.PerformAction(Example.CityWorld.MapZoom);
+            Assert.Equal(Vector3.one / 2, map.Find("Blocks/Content/BlockParent").localScale);
+        }
     }
 }
