@@ -52,6 +52,12 @@ namespace Player
         }
         private void Talk(string Message, string AnimationTrigger = "Talking", System.Action FinishAction = null)
         {
+            // A remote player's avatar, with its Animator, arrives after Awake, so it is looked up
+            // again until found.
+            if (playerAnimator == null)
+            {
+                playerAnimator = GetComponentInChildren<Animator>();
+            }
             playerAnimator?.SetTrigger(AnimationTrigger);
             // Each message creates a new bubble, so several messages can be on screen together.
             var chatbox = Instantiate(chatBox, transform);

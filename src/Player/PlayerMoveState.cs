@@ -21,6 +21,7 @@ namespace Player
             if (!stateMachine.PlayerControllerInputData.IsMoving() || stateMachine.PlayerControllerInputData.Jumping)
             {
                 stateMachine.ChangeState<PlayerControllerMachine>(new PlayerIdleState(stateMachine));
+                return;
             }
             // Running is checked first; with a zero forward axis no animation value changes.
             if (running && moveDirectionY > 0)

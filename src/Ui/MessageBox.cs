@@ -30,6 +30,8 @@ namespace Ui
             transform.SetAsLastSibling();
             gameObject.SetActive(true);
             Text.text = message;
+            // An earlier message's fade-out is stopped, so it cannot hide this one early.
+            StopAllCoroutines();
             StartCoroutine(MessageFadeOut(delayInSeconds));
         }
 
