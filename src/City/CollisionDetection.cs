@@ -4,8 +4,8 @@ using UnityEngine;
 namespace City
 {
     /// <summary>
-    /// Tints objects entering this trigger by appending CollisionMaterial to their renderer's
-    /// materials.
+    /// Tints objects inside this trigger by appending CollisionMaterial to their renderer's
+    /// materials on entry and removing it on exit.
     /// </summary>
     public class CollisionDetection : MonoBehaviour
     {
@@ -17,13 +17,16 @@ namespace City
             var materials = other.gameObject.GetComponent<Renderer>().materials.ToList();
             Debug.Log("entered");
             materials.Add(CollisionMaterial);
-            // Each entry appends another copy; nothing here removes it on exit.
+            // Each entry appends the material, and the exit removes it again.
             other.gameObject.GetComponent<Renderer>().materials = materials.ToArray();
         }
 
         void OnTriggerExit(Collider other)
         {
             Debug.Log("exited");
+            var materials = other.gameObject.GetComponent<Renderer>().materials.ToList();
+            materials.RemoveAt(materials.Count - 1);
+            other.gameObject.GetComponent<Renderer>().materials = materials.ToArray();
         }
 
         void FixedUpdate()

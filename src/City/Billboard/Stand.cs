@@ -37,10 +37,9 @@ namespace City.Billboard
 
         private void Update()
         {
-            if (isVideo)
+            // Keyboard.current is null when no keyboard is connected; the videos then wait for one.
+            if (isVideo && Keyboard.current != null)
             {
-                // Keyboard.current is null when no keyboard is connected, so this throws in that
-                // case.
                 if (!player1.isPlaying && Keyboard.current.anyKey.wasPressedThisFrame)
                 {
                     player1.Play();

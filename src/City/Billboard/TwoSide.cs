@@ -34,12 +34,17 @@ namespace City.Billboard
             player1.url = url;
             player1.playOnAwake = true;
             player1.isLooping = true;
-            player1.Play();
 
             player2.url = url;
             player2.playOnAwake = true;
             player2.isLooping = true;
-            player2.Play();
+
+            // Played only if the player is still inside; a later entry plays them otherwise.
+            if (entered)
+            {
+                player1.Play();
+                player2.Play();
+            }
 
             // Stored last, so entries during the fetch still see an empty url; the entered flag
             // alone prevents a second request.
@@ -55,8 +60,8 @@ namespace City.Billboard
 
             entered = true;
 
-            // On the first entry the fetch both loads and starts playback, so the Play calls below
-            // are skipped.
+            // On the first entry the fetch both loads and starts playback if the player is still
+            // inside, so the Play calls below are skipped.
             if (url == "")
             {
                 // The UniTask is not awaited, so a failure here is not observed by this method.
