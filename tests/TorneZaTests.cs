@@ -268,6 +268,21 @@ namespace Tests
         }
 
         [Fact]
+        public void CancelPutsBackAnObjectPlacedAgainFromAnInvalidSpot()
+        {
+            OpenEditor();
+            BuildableObject box = Place(At(-2f, 2f));
+            Select(box);
+            ClickMenu("placeAgainButton");
+            Point(At(-11f, 6.6f));
+            Assert.True(Invalid(box));
+            Tap(Keyboard.current.escapeKey);
+            Point(At(5f, 5f));
+            Near(At(-2f, 2f), box.transform.position);
+            Assert.False(Invalid(box) || World.IsBuilding.Value || box.GetComponentInChildren<BoxCollider>().isTrigger);
+        }
+
+        [Fact]
         public void AClickSelectsAnObjectWithItsMenuOnScreenAnotherClickOrAMoveKeyDropsItAndDeleteRemovesIt()
         {
             OpenEditor();

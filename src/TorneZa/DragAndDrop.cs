@@ -320,7 +320,11 @@ namespace TorneZa
                 spawnedObject.transform.eulerAngles = existingObjectRotation;
                 spawnedObject.transform.localScale = existingObjectScale;
                 
-                PlaceObject();
+                // The placement checks still describe the spot the object was held at, so the
+                // restored object is placed without them.
+                spawnedObject.PlaceObject();
+                spawnedObject = null;
+                isBuilding.SetValue(false);
                 return;
             }
             
