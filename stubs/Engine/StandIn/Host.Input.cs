@@ -23,6 +23,9 @@ namespace StandIn
             control.Release();
         }
 
+        /// <summary>Attaches or detaches the keyboard (Keyboard.current is null while detached); Reset attaches it.</summary>
+        public static void AttachKeyboard(bool attached) => Keyboard.attached = attached;
+
         /// <summary>Moves the pointer to a screen position in pixels.</summary>
         public static void MoveMouse(Vector2 position) => Mouse.current.position.value = position;
 

@@ -81,11 +81,12 @@ namespace UnityEngine.InputSystem
         {
             Loop.AfterFrame += () =>
             {
-                foreach (KeyControl key in current.keys) key.EndFrame();
+                foreach (KeyControl key in device.keys) key.EndFrame();
             };
             Loop.Reset += () =>
             {
-                foreach (KeyControl key in current.keys) key.Clear();
+                foreach (KeyControl key in device.keys) key.Clear();
+                attached = true;
             };
         }
 
@@ -97,7 +98,12 @@ namespace UnityEngine.InputSystem
 
         private readonly KeyControl[] keys;
 
-        public static Keyboard current { get; } = new Keyboard();
+        private static readonly Keyboard device = new Keyboard();
+
+        /// <summary>Set by the host; with no keyboard attached, current is null.</summary>
+        internal static bool attached = true;
+
+        public static Keyboard current => attached ? device : null;
 
         public AnyKeyControl anyKey { get; }
 
