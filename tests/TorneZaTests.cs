@@ -317,6 +317,21 @@ namespace Tests
             Assert.Empty(World.ObjectsInScene.Models);
         }
 
+        [Fact]
+        public void WithNoKeyboardAnObjectIsPlacedSelectedAndDropped()
+        {
+            OpenEditor();
+            int logged = Host.Log.Count;
+            Host.AttachKeyboard(false);
+            BuildableObject box = Place(At(2f, 2f));
+            Select(box);
+            Assert.True(IsSelected(box));
+            Point(Centre);
+            Click();
+            Assert.False(IsSelected(box) || World.IsBuilding.Value);
+            Assert.DoesNotContain(Host.Log.Skip(logged), line => line.StartsWith("Exception"));
+        }
+
         [Theory]
         [InlineData("advancedMoveButton", 2f, 0f, 1f)]
         [InlineData("advancedRotateButton", 0f, 30f, 0f)]

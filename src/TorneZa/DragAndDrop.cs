@@ -43,7 +43,7 @@ namespace TorneZa
         private bool isCollisionEnabled;
         private bool isSnappingEnabled;
         
-        private bool IsPressingCtrl => Keyboard.current.leftCtrlKey.isPressed || Keyboard.current.rightCtrlKey.isPressed;
+        private bool IsPressingCtrl => Keyboard.current != null && (Keyboard.current.leftCtrlKey.isPressed || Keyboard.current.rightCtrlKey.isPressed);
 
         private Vector3 existingObjectPosition;
         private Vector3 existingObjectRotation;

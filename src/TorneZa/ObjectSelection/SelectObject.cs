@@ -45,14 +45,15 @@ namespace TorneZa.ObjectSelection
                                              Mouse.current.middleButton.wasPressedThisFrame ||
                                              Mouse.current.rightButton.wasPressedThisFrame;
 
-        private bool IsMovingWithKeyboard => Keyboard.current.wKey.wasPressedThisFrame ||
+        private bool IsMovingWithKeyboard => Keyboard.current != null &&
+                                            (Keyboard.current.wKey.wasPressedThisFrame ||
                                              Keyboard.current.aKey.wasPressedThisFrame ||
                                              Keyboard.current.sKey.wasPressedThisFrame ||
                                              Keyboard.current.dKey.wasPressedThisFrame ||
                                              Keyboard.current.upArrowKey.isPressed ||
                                              Keyboard.current.downArrowKey.wasPressedThisFrame ||
                                              Keyboard.current.rightArrowKey.wasPressedThisFrame ||
-                                             Keyboard.current.leftArrowKey.wasPressedThisFrame;
+                                             Keyboard.current.leftArrowKey.wasPressedThisFrame);
 
         private bool IsMouseScrolling => Mouse.current.scroll.ReadValue().y != 0;
 

@@ -36,7 +36,7 @@ namespace TorneZa.UI {
 
         private void Update() {
             // Keyboard.current is null when no keyboard is present.
-            if (Keyboard.current.escapeKey.wasPressedThisFrame) {
+            if (Keyboard.current != null && Keyboard.current.escapeKey.wasPressedThisFrame) {
                 cancelAction.Raise();
                 isBuilding.SetValue(false);
             }
