@@ -173,6 +173,17 @@ namespace Tests
         }
 
         [Fact]
+        public void OpeningAPackReleasesThePreviewImagesOfTheLastOne()
+        {
+            OpenEditor();
+            Host.ClickButton(Editor.PackButtons.GetChild(0).GetComponent<Button>());
+            Sprite icon = Editor.Previews.GetChild(0).Find("Icon").GetComponent<Image>().sprite;
+            Host.ClickButton(Editor.PackButtons.GetChild(1).GetComponent<Button>());
+            Host.Frame();
+            Assert.True(icon == null && icon.texture == null);
+        }
+
+        [Fact]
         public void ANewObjectFollowsTheMouseTurnsScalesAndIsPlacedOnRelease()
         {
             OpenEditor();

@@ -9,6 +9,7 @@ namespace TorneZa.UI {
     /// </summary>
     public class ModelPreviewButton : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler {
         public Button.ButtonClickedEvent OnClick => button.onClick;
+        public Sprite Icon => icon.sprite;
         [SerializeField] private Button button;
         [SerializeField] private Image icon;
         [SerializeField] private GameObject[] activateOnHover;

@@ -143,9 +143,12 @@ namespace TorneZa.UI
         private void ShowModelPreviews(TorneZaModel[] models)
         {
             // Destroy is deferred to end of frame, so old previews sit beside the new ones until
-            // then.
+            // then. Their generated sprites and textures go with them.
             foreach (Transform child in modelPreviewImageParent)
             {
+                Sprite oldIcon = child.GetComponent<ModelPreviewButton>().Icon;
+                Destroy(oldIcon.texture);
+                Destroy(oldIcon);
                 Destroy(child.gameObject);
             }
 
@@ -157,7 +160,7 @@ namespace TorneZa.UI
                 // showing a filled square.
                 RuntimePreviewGenerator.BackgroundColor = new Color(0, 0, 0, 0);
                 // A 128x128 texture is rendered for every model each time a pack opens; none are
-                // cached or released here.
+                // cached, and each is released when the next pack's previews replace it.
                 var previewTexture = RuntimePreviewGenerator.GenerateModelPreview(model.Model.transform, 128, 128, false, true);
 
                 // Pivot (0.5, 0.5) centres the sprite; the rect covers the whole texture, e.g. 0,0
