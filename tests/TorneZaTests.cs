@@ -392,6 +392,19 @@ namespace Tests
         }
 
         [Fact]
+        public void TheSliderSwitchFollowsItsVariable()
+        {
+            var holder = new GameObject("Switch");
+            holder.SetActive(false);
+            var slider = holder.AddComponent<Slider>();
+            var variable = Host.CreateAsset<ScriptableObjects.BoolVariable>();
+            Host.Set(Host.Set(holder.AddComponent<TorneZa.UI.UpdateSwitchWithBoolVariable>(), "switchSlider", slider), "boolVariable", variable);
+            holder.SetActive(true);
+            variable.SetValue(true);
+            Assert.Equal(1f, slider.value);
+        }
+
+        [Fact]
         public void FileLoaderLoadsAPickedGlbAsTheOneUploadedModelOfTheBlock()
         {
             OpenEditor();

@@ -19,10 +19,13 @@ namespace TorneZa.UI
             // into the variable.
             UpdateSliderValue(boolVariable.Value);
             switchSlider.onValueChanged.AddListener(OnSwitchValueChanged);
+            boolVariable.OnValueChanged += UpdateSliderValue;
         }
 
         private void OnDisable()
         {
+            switchSlider.onValueChanged.RemoveListener(OnSwitchValueChanged);
+            boolVariable.OnValueChanged -= UpdateSliderValue;
         }
 
         private void UpdateSliderValue(bool value)
