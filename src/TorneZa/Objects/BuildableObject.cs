@@ -224,16 +224,15 @@ namespace TorneZa.Objects
                 return;
             }
             
-            // Boundary objects are still added here, so touching a boundary also marks the piece
-            // as colliding.
-            objectsCurrentlyColliding.Add(other);
-            IsCollidingWithOtherObjects = true;
-
             // Boundary objects should not interfere with Is Colliding With Other Objects, but we need to track them.
             if (other.TryGetComponent(out BoundaryObject _))
             {
                 boundaryObjectCurrentlyColliding.Add(other);
+                return;
             }
+
+            objectsCurrentlyColliding.Add(other);
+            IsCollidingWithOtherObjects = true;
         }
 
         private void OnTriggerExit(Collider other)
