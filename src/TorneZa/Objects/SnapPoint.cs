@@ -12,11 +12,14 @@ namespace TorneZa.Objects
     {
         [SerializeField] private SnapPointType snapPointType;
 
-        private readonly List<GameObject> gameObjectsCollidingOtherThanSnapPoints = new();
+        private readonly List<Collider> collidersOtherThanSnapPoints = new();
 
         private SnapPointType SnapPointType => snapPointType;
 
-        public bool IsCollidingWithSomethingOtherThanSnapPoint => gameObjectsCollidingOtherThanSnapPoints.Count > 0;
+        /// <summary>
+        /// A collider that is destroyed or turned off sends no exit, so only live, enabled ones count.
+        /// </summary>
+        public bool IsCollidingWithSomethingOtherThanSnapPoint => collidersOtherThanSnapPoints.Exists(c => c && c.enabled && c.gameObject.activeInHierarchy);
 
         public event Action<SnapPoint, SnapPoint> OnSnapPointEnter;
 
@@ -40,7 +43,7 @@ namespace TorneZa.Objects
 
             // Anything that is not a snap point counts as blocking, which BuildableObject reads
             // through IsSnappingPointColliding.
-            gameObjectsCollidingOtherThanSnapPoints.Add(other.gameObject);
+            collidersOtherThanSnapPoints.Add(other);
         }
 
         private void OnTriggerExit(Collider other)
@@ -57,7 +60,7 @@ namespace TorneZa.Objects
                 return;
             }
             
-            gameObjectsCollidingOtherThanSnapPoints.Remove(other.gameObject);
+            collidersOtherThanSnapPoints.Remove(other);
         }
     }
 }
