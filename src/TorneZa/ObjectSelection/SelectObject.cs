@@ -50,7 +50,7 @@ namespace TorneZa.ObjectSelection
                                              Keyboard.current.aKey.wasPressedThisFrame ||
                                              Keyboard.current.sKey.wasPressedThisFrame ||
                                              Keyboard.current.dKey.wasPressedThisFrame ||
-                                             Keyboard.current.upArrowKey.isPressed ||
+                                             Keyboard.current.upArrowKey.wasPressedThisFrame ||
                                              Keyboard.current.downArrowKey.wasPressedThisFrame ||
                                              Keyboard.current.rightArrowKey.wasPressedThisFrame ||
                                              Keyboard.current.leftArrowKey.wasPressedThisFrame);
