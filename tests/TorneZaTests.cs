@@ -173,6 +173,17 @@ namespace Tests
         }
 
         [Fact]
+        public void OpeningAPackReleasesThePreviewImagesOfTheLastOne()
+        {
+            OpenEditor();
+            Host.ClickButton(Editor.PackButtons.GetChild(0).GetComponent<Button>());
+            Sprite icon = Editor.Previews.GetChild(0).Find("Icon").GetComponent<Image>().sprite;
+            Host.ClickButton(Editor.PackButtons.GetChild(1).GetComponent<Button>());
+            Host.Frame();
+            Assert.True(icon == null && icon.texture == null);
+        }
+
+        [Fact]
         public void ANewObjectFollowsTheMouseTurnsScalesAndIsPlacedOnRelease()
         {
             OpenEditor();
@@ -268,6 +279,21 @@ namespace Tests
         }
 
         [Fact]
+        public void CancelPutsBackAnObjectPlacedAgainFromAnInvalidSpot()
+        {
+            OpenEditor();
+            BuildableObject box = Place(At(-2f, 2f));
+            Select(box);
+            ClickMenu("placeAgainButton");
+            Point(At(-11f, 6.6f));
+            Assert.True(Invalid(box));
+            Tap(Keyboard.current.escapeKey);
+            Point(At(5f, 5f));
+            Near(At(-2f, 2f), box.transform.position);
+            Assert.False(Invalid(box) || World.IsBuilding.Value || box.GetComponentInChildren<BoxCollider>().isTrigger);
+        }
+
+        [Fact]
         public void AClickSelectsAnObjectWithItsMenuOnScreenAnotherClickOrAMoveKeyDropsItAndDeleteRemovesIt()
         {
             OpenEditor();
@@ -300,6 +326,21 @@ namespace Tests
             Assert.True(box == null && held == null);
             Assert.Null(Menu);
             Assert.Empty(World.ObjectsInScene.Models);
+        }
+
+        [Fact]
+        public void WithNoKeyboardAnObjectIsPlacedSelectedAndDropped()
+        {
+            OpenEditor();
+            int logged = Host.Log.Count;
+            Host.AttachKeyboard(false);
+            BuildableObject box = Place(At(2f, 2f));
+            Select(box);
+            Assert.True(IsSelected(box));
+            Point(Centre);
+            Click();
+            Assert.False(IsSelected(box) || World.IsBuilding.Value);
+            Assert.DoesNotContain(Host.Log.Skip(logged), line => line.StartsWith("Exception"));
         }
 
         [Theory]
@@ -348,6 +389,19 @@ namespace Tests
             Assert.True(World.IsCollisionEnabled.Value);
             Assert.Equal(new[] { true, true, false }, loaded.Select(Invalid));
             Assert.DoesNotContain(loaded.SelectMany(p => p.GetComponentsInChildren<BoxCollider>()), c => c.isTrigger);
+        }
+
+        [Fact]
+        public void TheSliderSwitchFollowsItsVariable()
+        {
+            var holder = new GameObject("Switch");
+            holder.SetActive(false);
+            var slider = holder.AddComponent<Slider>();
+            var variable = Host.CreateAsset<ScriptableObjects.BoolVariable>();
+            Host.Set(Host.Set(holder.AddComponent<TorneZa.UI.UpdateSwitchWithBoolVariable>(), "switchSlider", slider), "boolVariable", variable);
+            holder.SetActive(true);
+            variable.SetValue(true);
+            Assert.Equal(1f, slider.value);
         }
 
         [Fact]

@@ -43,7 +43,7 @@ namespace TorneZa
         private bool isCollisionEnabled;
         private bool isSnappingEnabled;
         
-        private bool IsPressingCtrl => Keyboard.current.leftCtrlKey.isPressed || Keyboard.current.rightCtrlKey.isPressed;
+        private bool IsPressingCtrl => Keyboard.current != null && (Keyboard.current.leftCtrlKey.isPressed || Keyboard.current.rightCtrlKey.isPressed);
 
         private Vector3 existingObjectPosition;
         private Vector3 existingObjectRotation;
@@ -320,7 +320,11 @@ namespace TorneZa
                 spawnedObject.transform.eulerAngles = existingObjectRotation;
                 spawnedObject.transform.localScale = existingObjectScale;
                 
-                PlaceObject();
+                // The placement checks still describe the spot the object was held at, so the
+                // restored object is placed without them.
+                spawnedObject.PlaceObject();
+                spawnedObject = null;
+                isBuilding.SetValue(false);
                 return;
             }
             
