@@ -188,13 +188,13 @@ namespace Builder
         private void Update()
         {
             // G saves; ignored while a save is running.
-            if (Keyboard.current.gKey.wasPressedThisFrame)
+            if (Keyboard.current != null && Keyboard.current.gKey.wasPressedThisFrame)
             {
                 if (isSaving) return;
                 Save().Forget();
             }
 
-            if (Keyboard.current.eKey.wasPressedThisFrame)
+            if (Keyboard.current != null && Keyboard.current.eKey.wasPressedThisFrame)
             {
                 if (isSaving) return;
                 // E has to be pressed twice within 3 seconds to leave without saving.

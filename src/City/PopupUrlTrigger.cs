@@ -23,7 +23,7 @@ namespace City
             // The UI being active is the only sign of presence, so input is ignored while it is
             // hidden.
             if (!Ui.activeInHierarchy) return;
-            if (Keyboard.current.enterKey.wasPressedThisFrame || Keyboard.current.numpadEnterKey.wasPressedThisFrame)
+            if (Keyboard.current != null && (Keyboard.current.enterKey.wasPressedThisFrame || Keyboard.current.numpadEnterKey.wasPressedThisFrame))
             {
                 urlOpener.OpenUrrl(Url);
             }

@@ -89,7 +89,7 @@ namespace Builder.Gizmo
 			{
 				// Movement keys pressed with left Ctrl held are ignored, so shortcuts sharing
 				// those keys do not also move the camera.
-				if (UnityEngine.InputSystem.Keyboard.current.leftCtrlKey.isPressed)
+				if (UnityEngine.InputSystem.Keyboard.current != null && UnityEngine.InputSystem.Keyboard.current.leftCtrlKey.isPressed)
 					return;
 
 				var direction = context.ReadValue<Vector2>();
