@@ -48,6 +48,34 @@ namespace Tests
 
             Assert.Equal("done!", call.Result);
         }
+
+        [Fact]
+        public void ThrowingCallbackFaultsTheBlockingAndTheAwaitingCaller()
+        {
+            var manager = Host.CreateAsset<DispatcherManager>();
+            Func<int> blocking = manager.RegisterMainThread<int>(() => throw new InvalidOperationException());
+
+            Task<int> call = Task.Run(() => blocking());
+            Task<int> awaiting = manager.RegisterMainThreadAsync<int>(() => throw new InvalidOperationException())();
+            Host.RunUntil(() => call.IsCompleted && awaiting.IsCompleted, 5);
+
+            Assert.IsType<InvalidOperationException>(call.Exception.InnerException.InnerException);
+            Assert.IsType<InvalidOperationException>(awaiting.Exception.InnerException);
+        }
+
+        [Fact]
+        public void QueuedCallStillRunsAfterTheDispatcherIsDisabledAndEnabled()
+        {
+            var manager = Host.CreateAsset<DispatcherManager>();
+            bool ran = false;
+            manager.RegisterMainThread(() => { ran = true; })();
+
+            manager.DispatcherBehavior.enabled = false;
+            manager.DispatcherBehavior.enabled = true;
+            Host.Frame();
+
+            Assert.True(ran);
+        }
     }
 
     public class UtilitiesTests : WorldTest

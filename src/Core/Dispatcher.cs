@@ -18,11 +18,11 @@ namespace Core
 
         /// <summary>
         /// Created here rather than at declaration, so enqueuing before the first enable throws
-        /// NullReferenceException; re-enabling drops any pending work.
+        /// NullReferenceException; re-enabling keeps any pending work.
         /// </summary>
         private void OnEnable()
         {
-            invokeActions = new ConcurrentQueue<Action>();
+            invokeActions ??= new ConcurrentQueue<Action>();
         }
 
         /// <summary>
@@ -156,11 +156,18 @@ namespace Core
                 
                 invokeActions.Enqueue(() =>
                 {
-                    // If the callback throws, SetResult is never reached and the waiting caller
-                    // blocks forever.
-                    var result = callback();
+                    // A throwing callback faults the task, so the waiting caller gets the exception
+                    // instead of blocking.
+                    try
+                    {
+                        var result = callback();
 
-                    resultTaskCompletionSource.SetResult(result);
+                        resultTaskCompletionSource.SetResult(result);
+                    }
+                    catch (Exception exception)
+                    {
+                        resultTaskCompletionSource.SetException(exception);
+                    }
                 });
 
                 // Task.Result blocks; calling this wrapper on the main thread deadlocks because
@@ -181,9 +188,16 @@ namespace Core
                 var resultTaskCompletionSource = new TaskCompletionSource<object>();
                 invokeActions.Enqueue(() =>
                 {
-                    var result = callback(arg1);
+                    try
+                    {
+                        var result = callback(arg1);
 
-                    resultTaskCompletionSource.SetResult(result);
+                        resultTaskCompletionSource.SetResult(result);
+                    }
+                    catch (Exception exception)
+                    {
+                        resultTaskCompletionSource.SetException(exception);
+                    }
                 });
 
                 return ConvertTo<TResult>(resultTaskCompletionSource.Task.Result);
@@ -200,9 +214,16 @@ namespace Core
                 var resultTaskCompletionSource = new TaskCompletionSource<object>();
                 invokeActions.Enqueue(() =>
                 {
-                    var result = callback(arg1, arg2);
+                    try
+                    {
+                        var result = callback(arg1, arg2);
 
-                    resultTaskCompletionSource.SetResult(result);
+                        resultTaskCompletionSource.SetResult(result);
+                    }
+                    catch (Exception exception)
+                    {
+                        resultTaskCompletionSource.SetException(exception);
+                    }
                 });
 
 
@@ -220,9 +241,16 @@ namespace Core
                 var resultTaskCompletionSource = new TaskCompletionSource<object>();
                 invokeActions.Enqueue(() =>
                 {
-                    var result = callback(arg1, arg2, arg3);
+                    try
+                    {
+                        var result = callback(arg1, arg2, arg3);
 
-                    resultTaskCompletionSource.SetResult(result);
+                        resultTaskCompletionSource.SetResult(result);
+                    }
+                    catch (Exception exception)
+                    {
+                        resultTaskCompletionSource.SetException(exception);
+                    }
                 });
 
 
@@ -240,9 +268,16 @@ namespace Core
                 var resultTaskCompletionSource = new TaskCompletionSource<object>();
                 invokeActions.Enqueue(() =>
                 {
-                    var result = callback(arg1, arg2, arg3, arg4);
+                    try
+                    {
+                        var result = callback(arg1, arg2, arg3, arg4);
 
-                    resultTaskCompletionSource.SetResult(result);
+                        resultTaskCompletionSource.SetResult(result);
+                    }
+                    catch (Exception exception)
+                    {
+                        resultTaskCompletionSource.SetException(exception);
+                    }
                 });
 
                 return ConvertTo<TResult>(resultTaskCompletionSource.Task.Result);
@@ -259,9 +294,16 @@ namespace Core
                 var resultTaskCompletionSource = new TaskCompletionSource<object>();
                 invokeActions.Enqueue(() =>
                 {
-                    var result = callback(arg1, arg2, arg3, arg4, arg5);
-                    
-                    resultTaskCompletionSource.SetResult(result);
+                    try
+                    {
+                        var result = callback(arg1, arg2, arg3, arg4, arg5);
+
+                        resultTaskCompletionSource.SetResult(result);
+                    }
+                    catch (Exception exception)
+                    {
+                        resultTaskCompletionSource.SetException(exception);
+                    }
                 });
 
 
@@ -279,9 +321,16 @@ namespace Core
                 var resultTaskCompletionSource = new TaskCompletionSource<object>();
                 invokeActions.Enqueue(() =>
                 {
-                    var result = callback(arg1, arg2, arg3, arg4, arg5, arg6);
-                    
-                    resultTaskCompletionSource.SetResult(result);
+                    try
+                    {
+                        var result = callback(arg1, arg2, arg3, arg4, arg5, arg6);
+
+                        resultTaskCompletionSource.SetResult(result);
+                    }
+                    catch (Exception exception)
+                    {
+                        resultTaskCompletionSource.SetException(exception);
+                    }
                 });
 
 
@@ -299,9 +348,16 @@ namespace Core
                 var resultTaskCompletionSource = new TaskCompletionSource<object>();
                 invokeActions.Enqueue(() =>
                 {
-                    var result = callback(arg1, arg2, arg3, arg4, arg5, arg6, arg7);
-                    
-                    resultTaskCompletionSource.SetResult(result);
+                    try
+                    {
+                        var result = callback(arg1, arg2, arg3, arg4, arg5, arg6, arg7);
+
+                        resultTaskCompletionSource.SetResult(result);
+                    }
+                    catch (Exception exception)
+                    {
+                        resultTaskCompletionSource.SetException(exception);
+                    }
                 });
 
 
@@ -319,8 +375,15 @@ namespace Core
                 var resultTaskCompletionSource = new TaskCompletionSource<object>();
                 invokeActions.Enqueue(() =>
                 {
-                    var result = callback(arg1, arg2, arg3, arg4, arg5, arg6, arg7, arg8);
-                    resultTaskCompletionSource.SetResult(result);
+                    try
+                    {
+                        var result = callback(arg1, arg2, arg3, arg4, arg5, arg6, arg7, arg8);
+                        resultTaskCompletionSource.SetResult(result);
+                    }
+                    catch (Exception exception)
+                    {
+                        resultTaskCompletionSource.SetException(exception);
+                    }
                 });
 
 
@@ -339,10 +402,17 @@ namespace Core
                 var resultTaskCompletionSource = new TaskCompletionSource<object>();
                 invokeActions.Enqueue(() =>
                 {
-                    // A throwing callback leaves the task incomplete, so the await never resumes.
-                    var result = callback();
+                    // A throwing callback faults the task, so the await resumes with the exception.
+                    try
+                    {
+                        var result = callback();
 
-                    resultTaskCompletionSource.SetResult(result);
+                        resultTaskCompletionSource.SetResult(result);
+                    }
+                    catch (Exception exception)
+                    {
+                        resultTaskCompletionSource.SetException(exception);
+                    }
                 });
 
                 // Without a synchronization context the continuation runs on whichever thread
@@ -361,9 +431,16 @@ namespace Core
                 var resultTaskCompletionSource = new TaskCompletionSource<object>();
                 invokeActions.Enqueue(() =>
                 {
-                    var result = callback(arg1);
+                    try
+                    {
+                        var result = callback(arg1);
 
-                    resultTaskCompletionSource.SetResult(result);
+                        resultTaskCompletionSource.SetResult(result);
+                    }
+                    catch (Exception exception)
+                    {
+                        resultTaskCompletionSource.SetException(exception);
+                    }
                 });
 
                 return ConvertTo<TResult>(await resultTaskCompletionSource.Task);
@@ -377,9 +454,16 @@ namespace Core
                 var resultTaskCompletionSource = new TaskCompletionSource<object>();
                 invokeActions.Enqueue(() =>
                 {
-                    var result = callback(arg1, arg2);
+                    try
+                    {
+                        var result = callback(arg1, arg2);
 
-                    resultTaskCompletionSource.SetResult(result);
+                        resultTaskCompletionSource.SetResult(result);
+                    }
+                    catch (Exception exception)
+                    {
+                        resultTaskCompletionSource.SetException(exception);
+                    }
                 });
 
                 return ConvertTo<TResult>(await resultTaskCompletionSource.Task);
@@ -393,9 +477,16 @@ namespace Core
                 var resultTaskCompletionSource = new TaskCompletionSource<object>();
                 invokeActions.Enqueue(() =>
                 {
-                    var result = callback(arg1, arg2, arg3);
+                    try
+                    {
+                        var result = callback(arg1, arg2, arg3);
 
-                    resultTaskCompletionSource.SetResult(result);
+                        resultTaskCompletionSource.SetResult(result);
+                    }
+                    catch (Exception exception)
+                    {
+                        resultTaskCompletionSource.SetException(exception);
+                    }
                 });
 
                 return ConvertTo<TResult>(await resultTaskCompletionSource.Task);
@@ -409,9 +500,16 @@ namespace Core
                 var resultTaskCompletionSource = new TaskCompletionSource<object>();
                 invokeActions.Enqueue(() =>
                 {
-                    var result = callback(arg1, arg2, arg3, arg4);
+                    try
+                    {
+                        var result = callback(arg1, arg2, arg3, arg4);
 
-                    resultTaskCompletionSource.SetResult(result);
+                        resultTaskCompletionSource.SetResult(result);
+                    }
+                    catch (Exception exception)
+                    {
+                        resultTaskCompletionSource.SetException(exception);
+                    }
                 });
 
                 return ConvertTo<TResult>(await resultTaskCompletionSource.Task);
@@ -425,9 +523,16 @@ namespace Core
                 var resultTaskCompletionSource = new TaskCompletionSource<object>();
                 invokeActions.Enqueue(() =>
                 {
-                    var result = callback(arg1, arg2, arg3, arg4, arg5);
-                    
-                    resultTaskCompletionSource.SetResult(result);
+                    try
+                    {
+                        var result = callback(arg1, arg2, arg3, arg4, arg5);
+
+                        resultTaskCompletionSource.SetResult(result);
+                    }
+                    catch (Exception exception)
+                    {
+                        resultTaskCompletionSource.SetException(exception);
+                    }
                 });
 
 
@@ -442,9 +547,16 @@ namespace Core
                 var resultTaskCompletionSource = new TaskCompletionSource<object>();
                 invokeActions.Enqueue(() =>
                 {
-                    var result = callback(arg1, arg2, arg3, arg4, arg5, arg6);
-                    
-                    resultTaskCompletionSource.SetResult(result);
+                    try
+                    {
+                        var result = callback(arg1, arg2, arg3, arg4, arg5, arg6);
+
+                        resultTaskCompletionSource.SetResult(result);
+                    }
+                    catch (Exception exception)
+                    {
+                        resultTaskCompletionSource.SetException(exception);
+                    }
                 });
 
 
@@ -459,9 +571,16 @@ namespace Core
                 var resultTaskCompletionSource = new TaskCompletionSource<object>();
                 invokeActions.Enqueue(() =>
                 {
-                    var result = callback(arg1, arg2, arg3, arg4, arg5, arg6, arg7);
-                    
-                    resultTaskCompletionSource.SetResult(result);
+                    try
+                    {
+                        var result = callback(arg1, arg2, arg3, arg4, arg5, arg6, arg7);
+
+                        resultTaskCompletionSource.SetResult(result);
+                    }
+                    catch (Exception exception)
+                    {
+                        resultTaskCompletionSource.SetException(exception);
+                    }
                 });
 
 
@@ -476,9 +595,16 @@ namespace Core
                 var resultTaskCompletionSource = new TaskCompletionSource<object>();
                 invokeActions.Enqueue(() =>
                 {
-                    var result = callback(arg1, arg2, arg3, arg4, arg5, arg6, arg7, arg8);
+                    try
+                    {
+                        var result = callback(arg1, arg2, arg3, arg4, arg5, arg6, arg7, arg8);
 
-                    resultTaskCompletionSource.SetResult(result);
+                        resultTaskCompletionSource.SetResult(result);
+                    }
+                    catch (Exception exception)
+                    {
+                        resultTaskCompletionSource.SetException(exception);
+                    }
                 });
 
 
