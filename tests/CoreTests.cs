@@ -116,6 +116,20 @@ namespace Tests
         }
 
         [Fact]
+        public void TargetWithoutRenderersKeepsItsRotationAndIsInBoundsByItsPosition()
+        {
+            BoxCollider block = Box(new Vector3(10f, 0f, 10f), new Vector3(10f, 4f, 10f));
+            var empty = new GameObject("empty");
+            empty.transform.position = new Vector3(12f, 0f, 10f);
+            empty.transform.rotation = Quaternion.Euler(0f, 30f, 0f);
+
+            Assert.True(block.IsInBounds(empty));
+            Assert.Equal(30f, empty.transform.eulerAngles.y, 3);
+            empty.transform.position = new Vector3(20f, 0f, 10f);
+            Assert.False(block.IsInBounds(empty));
+        }
+
+        [Fact]
         public void CalculateLocalBoundsIsRelativeToThePositionInWorldScale()
         {
             GameObject model = GameObject.CreatePrimitive(PrimitiveType.Cube);

@@ -92,16 +92,17 @@ namespace Core
 
         /// <summary>
         /// True only when all eight corners of the target's box lie inside this box; a target
-        /// without a BoxCollider gets one added and keeps it.
+        /// without a BoxCollider gets one added and keeps it, and one without renderers is tested
+        /// by its position.
         /// </summary>
         public static bool IsInBounds(this BoxCollider box, GameObject target)
         {
             bool isInBounds = true;
             if (!target.TryGetComponent<BoxCollider>(out var otherHitbox))
             {
-                // This returns null when the target has no renderers, and the corner lookup then
-                // fails.
+                // This returns null when the target has no renderers, which leaves only its pivot.
                 otherHitbox = target.AddAndFitBoxCollider();
+                if (otherHitbox == null) return PointInOABB(target.transform.position, box);
             }
 
             Vector3[] edges = GetBoxColliderEdges(otherHitbox);
@@ -291,9 +292,9 @@ namespace Core
                 }
             }
 
-            // The rotation is not restored on this path, so the target stays at identity rotation.
             if (!boundsInitialized)
             {
+                target.transform.rotation = originalRotation;
                 Debug.LogWarning("No MeshRenderer or SkinnedMeshRenderer found on target or its children.");
                 return null;
             }
