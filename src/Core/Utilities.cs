@@ -164,8 +164,15 @@ namespace Core
         public async static UniTask<GameObject> LoadModelFromUrlGLTFast(Transform parent, Belvevik.DTO.BuildingDto building, GLTFastDeferAgent gLTFastDeferAgent)
         {
             // A HEAD request checks the url is reachable before any GameObject is created.
-            var modelHead = UnityEngine.Networking.UnityWebRequest.Head(building.ModelUrl);
-            await modelHead.SendWebRequest();
+            using var modelHead = UnityEngine.Networking.UnityWebRequest.Head(building.ModelUrl);
+            try
+            {
+                await modelHead.SendWebRequest();
+            }
+            catch (System.Exception)
+            {
+                // Awaiting a failed request throws; its result is checked just below.
+            }
             if (modelHead.result != UnityEngine.Networking.UnityWebRequest.Result.Success)
             {
                 Debug.LogWarning($"model url not found {building.ModelUrl}");
