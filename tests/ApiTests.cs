@@ -107,6 +107,9 @@ namespace Tests
             Assert.Empty(Run(World.GameApi.GetConstructions(2)));
             BuildingCountDto count = Run(World.GameApi.GetBuildingsCount()).Single();
             Assert.Equal(("A1", 2), (count.BlockId, count.BuildingsCount));
+
+            Store.SaveConstruction(new global::Server.ConstructionDto("A2", null));
+            Assert.Null(Run(World.GameApi.GetConstructions(1)).Single(x => x.BlockId == "A2").Buildings);
         }
 
         [Fact]
@@ -170,8 +173,9 @@ namespace Tests
             Assert.Null(Run(World.GameApi.GetBillboardUrl("Billboard1")));
             Assert.Null(Run(World.BuilderApi.SaveConstruction(new ConstructionDto { BlockId = "A1", Buildings = new List<BuildingDto>() })));
             Assert.Null(Upload(Asset("m1"), Bytes(1000), progress.Add));
+            Assert.Null(Run(World.GameApi.GetConstructions(1)));
 
-            Assert.Equal(3, Errors.Length);
+            Assert.Equal(4, Errors.Length);
             Assert.Equal(new[] { 0f }, progress);
         }
 

@@ -43,9 +43,11 @@ namespace Api
             });
         
             // Applies the same model path prefixing as GetConstruction to every construction in
-            // the list.
+            // the list; a null result, or a construction without buildings, is left unchanged.
+            if (response == null) return response;
             foreach (var x in response)
             {
+                if (x.Buildings == null) continue;
                 foreach (var y in x.Buildings)
                 {
                     if(y.ModelUrl == null) continue;
