@@ -113,6 +113,19 @@ namespace Tests
         }
 
         [Fact]
+        public void RemoveTakesTheModelUrlOfAFileWhoseNameHasASpace()
+        {
+            World.Token.SetToken("alice");
+            Store.GrantBlock("alice", "A1");
+            Upload(new UserAssetDto { BlockId = "A1", FileName = "my house.glb", UniqueId = "m1" }, Bytes(10));
+            Store.SaveConstruction(new global::Server.ConstructionDto("A1", new() { new(null, null, null, "m1", new(0, 0, 0), new(0, 0, 0), new(1, 1, 1)) }));
+
+            string url = Run(World.GameApi.GetConstruction("A1")).Buildings[0].ModelUrl;
+
+            Assert.Equal("1 file(s) removed", Run(World.UserAssetApi.Remove("A1", url)));
+        }
+
+        [Fact]
         public void AvatarIsReadBackByTokenAndByWallet()
         {
             World.Token.SetToken("alice");

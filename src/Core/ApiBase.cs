@@ -21,10 +21,9 @@ namespace Core
 
         protected async UniTask<TInput> Get<TInput>(string url, List<(string,object)> parameters, Dictionary<string, string> headers, Action<string> errorCallBack = null)
         {
-            // Aggregate throws on an empty list, so at least one parameter is required. Names and
-            // values are joined as they are, without URL escaping; ("id", 5) and ("page", 2) give
-            // "?id=5&page=2".
-            url += "?" + parameters.Select(x => x.Item1 + "=" + x.Item2.ToString()).Aggregate((x,y) => x + "&" + y);
+            // Aggregate throws on an empty list, so at least one parameter is required. Values are
+            // URL-escaped; ("id", 5) and ("name", "a b") give "?id=5&name=a%20b".
+            url += "?" + parameters.Select(x => x.Item1 + "=" + Uri.EscapeDataString(x.Item2.ToString())).Aggregate((x,y) => x + "&" + y);
             return await Get<TInput>(url, headers, errorCallBack);
         }
 
