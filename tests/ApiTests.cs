@@ -168,7 +168,7 @@ namespace Tests
 
             UserAssetDto reply = Upload(Asset("new"), file, progress.Add);
 
-            Assert.Equal(new[] { 0f, 1f / 3, 2f / 3 }, progress);
+            Assert.Equal(new[] { 1f / 3, 2f / 3, 1f }, progress);
             Assert.Equal(("A1", "house.glb", "new"), (reply.BlockId, reply.FileName, reply.UniqueId));
             Assert.Equal(1_200_000L, Run(World.GameApi.GetModelFileSize("new")));
             Assert.Equal(file, Served(World.BuildSettings.BaseUrl + "/files/new/house.glb"));
@@ -189,7 +189,7 @@ namespace Tests
             Assert.Null(Run(World.GameApi.GetConstructions(1)));
 
             Assert.Equal(4, Errors.Length);
-            Assert.Equal(new[] { 0f }, progress);
+            Assert.Equal(new[] { 1f }, progress);
         }
 
         [Fact]
@@ -206,7 +206,7 @@ namespace Tests
             });
 
             Assert.Null(reply);
-            Assert.Equal(new[] { 0f, 1f / 3 }, progress);
+            Assert.Equal(new[] { 1f / 3, 2f / 3 }, progress);
             Assert.Single(Errors);
         }
     }

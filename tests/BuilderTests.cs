@@ -335,7 +335,7 @@ namespace Tests
             var asset = Store.Assets(Wallet, new[] { "A1" }).Single();
             Assert.Equal(glb, Store.FileBytes(asset.UniqueId, "model.glb"));
             Assert.Equal(asset.UniqueId, Store.GetConstruction("A1").Buildings.Single().ModelUniqueId);
-            Assert.Equal("50%", World.BuilderUI.GetComponentInChildren<SpinnerProgress>(true).GetComponentInChildren<TMPro.TextMeshProUGUI>(true).text);
+            Assert.Equal("100%", World.BuilderUI.GetComponentInChildren<SpinnerProgress>(true).GetComponentInChildren<TMPro.TextMeshProUGUI>(true).text);
             Host.RunUntil(() => block.ConstructionViewer.GetComponentsInChildren<MeshFilter>().Length == 1);
 
             OpenBuilder("A1");

@@ -398,7 +398,7 @@ namespace Tests
             Srv.UserAssetDto stored = Assets.Single();
             Assert.Equal(File.ReadAllBytes(Path.Combine(folder, "model.glb")), Store.FileBytes(stored.UniqueId, "model.glb"));
             Assert.Equal(stored.UniqueId, World.ObjectsInScene.UploadedModels.Values.Single().UploadedModelDto.UniqueId);
-            Assert.Equal(new[] { 0f, 0.5f }, progress);
+            Assert.Equal(new[] { 0.5f, 1f }, progress);
             Assert.Null(Editor.Menus.GetComponentInChildren<Popup>());
             Assert.False(Editor.Notification.gameObject.activeSelf);
         }

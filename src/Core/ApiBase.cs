@@ -197,10 +197,9 @@ namespace Core
                 WithHeaders(unityWebRequest, headers);
                 await unityWebRequest.SendWebRequest();
                 
-                // Progress is computed from the chunk index before any check of the result, so it
-                // reads 0 after the first chunk and never reaches 1; for 3 chunks the reports are
-                // 0, 0.33 and 0.67.
-                float progress = (float)chunkIndex / totalChunks;
+                // Progress counts the chunk just sent, before any check of the result; for 3 chunks
+                // the reports are 0.33, 0.67 and 1.
+                float progress = (float)(chunkIndex + 1) / totalChunks;
                 progressUpdate?.Invoke(progress);
 
                 if(unityWebRequest.result == UnityWebRequest.Result.Success)
