@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using Core;
+using Cysharp.Threading.Tasks;
 using StandIn;
 using UnityEngine;
 using Xunit;
@@ -75,6 +76,19 @@ namespace Tests
             Host.Frame();
 
             Assert.True(ran);
+        }
+    }
+
+    public class FileUploadDownloadTests : WorldTest
+    {
+        [Fact]
+        public void CanceledPickGivesNoFile()
+        {
+            UniTask<FileUploadDownload.FileDetail>.Awaiter pick = Host.CreateAsset<FileUploadDownload>().UploadGLB().GetAwaiter();
+            Host.NextFileDialog();
+            Host.RunUntil(() => pick.IsCompleted, 5);
+
+            Assert.Null(pick.GetResult());
         }
     }
 

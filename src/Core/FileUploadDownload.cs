@@ -51,8 +51,8 @@ namespace Core
             {
                 fileDetail = fileDetailResult;
             });
-            // Waits until the picker callback fires; if the dialog is canceled the callback never
-            // runs and this await does not complete.
+            // Waits until the picker callback fires; a canceled dialog answers a detail without a
+            // path, so this await completes then too.
             await UniTask.WaitUntil(() => fileDetail != null);
 
 
@@ -121,7 +121,11 @@ namespace Core
                     Url = paths[0],
                 });
             }, 
-            () => { Debug.LogError("Canceled"); });
+            () =>
+            {
+                Debug.LogError("Canceled");
+                callback?.Invoke(new FileDetail());
+            });
         }
 
         public void DownloadFile(string fileName, byte[] fileBytes, Action callback)
