@@ -27,12 +27,15 @@ namespace Core
 
 
         /// <summary>
-        /// Resolves the Dispatcher as soon as the asset loads so the first forwarded call does not
-        /// pay for the scene search.
+        /// Resolves the Dispatcher as soon as the asset loads in play mode so the first forwarded
+        /// call does not pay for the scene search; in the editor outside play mode it creates none.
         /// </summary>
         private void OnEnable()
         {
-            CreateDispatcherObject();
+            if (Application.isPlaying)
+            {
+                CreateDispatcherObject();
+            }
         }
 
         /// <summary>
