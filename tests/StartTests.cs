@@ -220,6 +220,22 @@ namespace Tests
             Assert.Equal("B", loader.CurrentScene.SceneName);
             Assert.NotNull(GameObject.Find("BRoot"));
             Assert.Null(GameObject.Find("ARoot"));
+
+            // Frames of 0.2 s: the bar samples each operation of the change while it runs.
+            Host.RunUntil(() => !progress.gameObject.activeSelf);
+            float step = Host.FrameStep;
+            Host.FrameStep = 0.2f;
+            try
+            {
+                loader.ChangeScene(Detail("C"));
+                List<float> slow = Record(() => slider.value, () => !progress.gameObject.activeSelf);
+                Assert.Equal(2, slow.Count(v => v > 0f && v < 0.5f));
+                Assert.Equal(2, slow.Count(v => v > 0.5f && v < 1f));
+            }
+            finally
+            {
+                Host.FrameStep = step;
+            }
         }
     }
 }

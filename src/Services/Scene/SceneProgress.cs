@@ -28,20 +28,22 @@ namespace Services.Scene
         private void SceneChanging(SceneDetail sceneDetail)
         {
             gameObject.SetActive(true);
-            // StartCoroutine needs an active object, so activation must come first.
-            StartCoroutine(LoadingProgress(sceneLoader.UnloadSceneOperation, sceneLoader.LoadSceneOperation));
+            // StartCoroutine needs an active object, so activation must come first. The loader
+            // creates this change's operations only after raising the event, so the coroutine
+            // reads them from the loader when it samples them.
+            StartCoroutine(LoadingProgress());
         }
 
-        private IEnumerator LoadingProgress(AsyncOperation unloadSceneOperation, AsyncOperation loadSceneOperation)
+        private IEnumerator LoadingProgress()
         {
             progressSlider.value = 0;
 
             yield return new WaitForSeconds(0.2f);
             
-            while (unloadSceneOperation != null && progressSlider.value < 0.5f)
+            while (sceneLoader.UnloadSceneOperation != null && progressSlider.value < 0.5f)
             {
                 // Unload progress maps onto 0 to 0.5. For example, 0.6 shows as 0.3.
-                progressSlider.value = unloadSceneOperation.progress / 2;
+                progressSlider.value = sceneLoader.UnloadSceneOperation.progress / 2;
                 
                 yield return new WaitForSeconds(0.1f);
             }
@@ -49,10 +51,10 @@ namespace Services.Scene
 
             
             progressSlider.value = 0.5f;
-            if (loadSceneOperation != null && progressSlider.value < 1)
+            while (sceneLoader.LoadSceneOperation != null && progressSlider.value < 1)
             {
                 // Load progress maps onto 0.5 to 1. For example, 0.9 shows as 0.95.
-                progressSlider.value = 0.5f + loadSceneOperation.progress / 2;
+                progressSlider.value = 0.5f + sceneLoader.LoadSceneOperation.progress / 2;
                 yield return new WaitForSeconds(0.1f);
             }
 
