@@ -31,6 +31,7 @@ namespace Services.Scene
             CurrentScene = null;
             LoadSceneOperation = null;
             UnloadSceneOperation = null;
+            sceneChangeInProgress = false;
         }
 
         public void ChangeScene(SceneDetail sceneDetail, Action onFinished = null)
