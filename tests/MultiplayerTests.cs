@@ -119,6 +119,17 @@ namespace Tests
         }
 
         [Fact]
+        public void StartAfterStopStillJoinsTheZoneOnAZoneChange()
+        {
+            StartCityAs("alice");
+            UniTask restart = World.SignalRClient.Stop().ContinueWith(() => World.SignalRClient.Start());
+            Host.RunUntil(() => restart.Status != UniTaskStatus.Pending);
+
+            World.TeleportManager.ToZone(2).Forget();
+            Host.RunUntil(() => Store.Zone(Alice) == "Zone2", 5);
+        }
+
+        [Fact]
         public void ChatboxTypesAndSendsToEveryone()
         {
             StartBoth();

@@ -27,10 +27,12 @@ namespace SignalR
 
         /// <summary>
         /// Connects with the build's multiplayer URL and the bearer-prefixed token from the token
-        /// asset.
+        /// asset; the zone-change subscription that Stop removed is made again, once.
         /// </summary>
         public async UniTask Start()
         {
+            gameSceneManager.ZoneChanged -= ZoneChanged;
+            gameSceneManager.ZoneChanged += ZoneChanged;
             await Connect(buildSettings.MultiplayerUrl, ultraverseToken.TokenWithBearer);
         }
         public async UniTask Stop()
