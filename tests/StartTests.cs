@@ -185,6 +185,18 @@ namespace Tests
         }
 
         [Fact]
+        public void TorneZaOpensWhenNoZoneIsLoaded()
+        {
+            StartCityAs("alice");
+            Await(World.GameSceneManager.UnloadCurrentZone());
+
+            Await(World.GameSceneManager.OpenTorneZa().Value);
+
+            Assert.True(Loaded("TorneZa"));
+            Assert.False(World.Progress.gameObject.activeSelf);
+        }
+
+        [Fact]
         public void SceneLoaderSwapsScenesDropsAChangeAskedDuringOneAndShowsItsProgress()
         {
             foreach (string name in new[] { "A", "B", "C" }) Host.RegisterScene(name, () => new GameObject(name + "Root"));

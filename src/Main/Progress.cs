@@ -151,7 +151,8 @@
             do
             {
                 await UniTask.Delay(50);
-                this.slider.value = (this.gameSceneManager.UnloadOperation.progress / 3) * 100;
+                // With no zone loaded there is no unload operation, which counts as done.
+                this.slider.value = ((this.gameSceneManager.UnloadOperation?.progress ?? 1f) / 3) * 100;
             } while (unloadCurrentZone.Status == UniTaskStatus.Pending);
 
             await unloadCurrentZone;
@@ -164,7 +165,7 @@
             do
             {
                 await UniTask.Delay(50);
-                var alpha = (1 + this.gameSceneManager.UnloadOperation.progress) / 3;
+                var alpha = (1 + (this.gameSceneManager.UnloadOperation?.progress ?? 1f)) / 3;
                 this.slider.value = alpha * 100;
             } while (unloadGangnamCity.Status == UniTaskStatus.Pending);
 
@@ -208,8 +209,8 @@
             {
                 await UniTask.Delay(50);
                 // The /3 scaling is kept here, so the bar can drop from 25 toward 0-33 during the
-                // unload.
-                this.slider.value = (this.gameSceneManager.UnloadOperation.progress / 3) * 100;
+                // unload; with no zone loaded there is no unload operation, which counts as done.
+                this.slider.value = ((this.gameSceneManager.UnloadOperation?.progress ?? 1f) / 3) * 100;
             } while (unloadCurrentZone.Status == UniTaskStatus.Pending);
 
             await unloadCurrentZone;
