@@ -208,9 +208,10 @@
             do
             {
                 await UniTask.Delay(50);
-                // The /3 scaling is kept here, so the bar can drop from 25 toward 0-33 during the
-                // unload; with no zone loaded there is no unload operation, which counts as done.
-                this.slider.value = ((this.gameSceneManager.UnloadOperation?.progress ?? 1f) / 3) * 100;
+                // Unload progress maps onto 25 to 50; with no zone loaded there is no unload
+                // operation, which counts as done.
+                var alpha = (1 + (this.gameSceneManager.UnloadOperation?.progress ?? 1f)) / 4;
+                this.slider.value = alpha * 100;
             } while (unloadCurrentZone.Status == UniTaskStatus.Pending);
 
             await unloadCurrentZone;
