@@ -13,8 +13,9 @@ public class Tabs : MonoBehaviour
     public Dictionary<Tab, GameObject> Items = new();
 
     /// <summary>
-    /// Every added tab resets the selection so the first entry in Items ends up on, and ActiveTab
-    /// follows through the listener.
+    /// Every added tab resets the selection so the first entry in Items ends up on with only its
+    /// content shown. The new tab's listener is attached only in its Start, so the contents and
+    /// ActiveTab are set here too.
     /// </summary>
     public void AddTab(string name, GameObject content)
     {
@@ -38,6 +39,7 @@ public class Tabs : MonoBehaviour
                 var childToggle = pair.Key.GetComponent<Toggle>();
                 // All toggles go off first so the group never holds two on.
                 childToggle.isOn = false;
+                pair.Value.SetActive(false);
             }
         }
 
@@ -45,5 +47,7 @@ public class Tabs : MonoBehaviour
         var firstPair = Items.First();
         var firstChildToggle = firstPair.Key.GetComponent<Toggle>();
         firstChildToggle.isOn = true;
+        firstPair.Value.SetActive(true);
+        ActiveTab = firstPair.Key;
     }
 }

@@ -167,6 +167,8 @@ namespace Tests
             Host.Frame();
             Tab first = tabs.Items.Keys.First(), second = tabs.Items.Keys.Last();
             Assert.Equal(new[] { true, false }, new[] { first.Toggle.isOn, second.Toggle.isOn });
+            Assert.Equal(new[] { true, false }, new[] { models.activeSelf, uploads.activeSelf });
+            Assert.Same(first, tabs.ActiveTab);
 
             Host.ClickObject(second.gameObject);
             Assert.Equal(new[] { false, true }, new[] { models.activeSelf, uploads.activeSelf });
