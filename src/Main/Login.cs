@@ -37,8 +37,8 @@ namespace Main
             spinner.Open();
 
             // Listener must be started before the browser opens, or a quick redirect could arrive
-            // with nothing to receive it.
-            var listener = new HttpListener();
+            // with nothing to receive it. It is closed when this method ends, even by an exception.
+            using var listener = new HttpListener();
             listener.Prefixes.Add("http://localhost:54345/");
             listener.Start();
 
