@@ -107,6 +107,22 @@ namespace Tests
             Assert.Empty(Run(World.GameApi.GetConstructions(2)));
             BuildingCountDto count = Run(World.GameApi.GetBuildingsCount()).Single();
             Assert.Equal(("A1", 2), (count.BlockId, count.BuildingsCount));
+
+            Store.SaveConstruction(new global::Server.ConstructionDto("A2", null));
+            Assert.Null(Run(World.GameApi.GetConstructions(1)).Single(x => x.BlockId == "A2").Buildings);
+        }
+
+        [Fact]
+        public void RemoveTakesTheModelUrlOfAFileWhoseNameHasASpace()
+        {
+            World.Token.SetToken("alice");
+            Store.GrantBlock("alice", "A1");
+            Upload(new UserAssetDto { BlockId = "A1", FileName = "my house.glb", UniqueId = "m1" }, Bytes(10));
+            Store.SaveConstruction(new global::Server.ConstructionDto("A1", new() { new(null, null, null, "m1", new(0, 0, 0), new(0, 0, 0), new(1, 1, 1)) }));
+
+            string url = Run(World.GameApi.GetConstruction("A1")).Buildings[0].ModelUrl;
+
+            Assert.Equal("1 file(s) removed", Run(World.UserAssetApi.Remove("A1", url)));
         }
 
         [Fact]
@@ -152,7 +168,7 @@ namespace Tests
 
             UserAssetDto reply = Upload(Asset("new"), file, progress.Add);
 
-            Assert.Equal(new[] { 0f, 1f / 3, 2f / 3 }, progress);
+            Assert.Equal(new[] { 1f / 3, 2f / 3, 1f }, progress);
             Assert.Equal(("A1", "house.glb", "new"), (reply.BlockId, reply.FileName, reply.UniqueId));
             Assert.Equal(1_200_000L, Run(World.GameApi.GetModelFileSize("new")));
             Assert.Equal(file, Served(World.BuildSettings.BaseUrl + "/files/new/house.glb"));
@@ -170,9 +186,10 @@ namespace Tests
             Assert.Null(Run(World.GameApi.GetBillboardUrl("Billboard1")));
             Assert.Null(Run(World.BuilderApi.SaveConstruction(new ConstructionDto { BlockId = "A1", Buildings = new List<BuildingDto>() })));
             Assert.Null(Upload(Asset("m1"), Bytes(1000), progress.Add));
+            Assert.Null(Run(World.GameApi.GetConstructions(1)));
 
-            Assert.Equal(3, Errors.Length);
-            Assert.Equal(new[] { 0f }, progress);
+            Assert.Equal(4, Errors.Length);
+            Assert.Equal(new[] { 1f }, progress);
         }
 
         [Fact]
@@ -189,7 +206,7 @@ namespace Tests
             });
 
             Assert.Null(reply);
-            Assert.Equal(new[] { 0f, 1f / 3 }, progress);
+            Assert.Equal(new[] { 1f / 3, 2f / 3 }, progress);
             Assert.Single(Errors);
         }
     }

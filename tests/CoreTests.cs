@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using Core;
+using Cysharp.Threading.Tasks;
 using StandIn;
 using UnityEngine;
 using Xunit;
@@ -48,6 +49,47 @@ namespace Tests
 
             Assert.Equal("done!", call.Result);
         }
+
+        [Fact]
+        public void ThrowingCallbackFaultsTheBlockingAndTheAwaitingCaller()
+        {
+            var manager = Host.CreateAsset<DispatcherManager>();
+            Func<int> blocking = manager.RegisterMainThread<int>(() => throw new InvalidOperationException());
+
+            Task<int> call = Task.Run(() => blocking());
+            Task<int> awaiting = manager.RegisterMainThreadAsync<int>(() => throw new InvalidOperationException())();
+            Host.RunUntil(() => call.IsCompleted && awaiting.IsCompleted, 5);
+
+            Assert.IsType<InvalidOperationException>(call.Exception.InnerException.InnerException);
+            Assert.IsType<InvalidOperationException>(awaiting.Exception.InnerException);
+        }
+
+        [Fact]
+        public void QueuedCallStillRunsAfterTheDispatcherIsDisabledAndEnabled()
+        {
+            var manager = Host.CreateAsset<DispatcherManager>();
+            bool ran = false;
+            manager.RegisterMainThread(() => { ran = true; })();
+
+            manager.DispatcherBehavior.enabled = false;
+            manager.DispatcherBehavior.enabled = true;
+            Host.Frame();
+
+            Assert.True(ran);
+        }
+    }
+
+    public class FileUploadDownloadTests : WorldTest
+    {
+        [Fact]
+        public void CanceledPickGivesNoFile()
+        {
+            UniTask<FileUploadDownload.FileDetail>.Awaiter pick = Host.CreateAsset<FileUploadDownload>().UploadGLB().GetAwaiter();
+            Host.NextFileDialog();
+            Host.RunUntil(() => pick.IsCompleted, 5);
+
+            Assert.Null(pick.GetResult());
+        }
     }
 
     public class UtilitiesTests : WorldTest
@@ -85,6 +127,20 @@ namespace Tests
             Assert.True((fitted.size - Vector3.one).magnitude < 1e-4f, fitted.size.ToString());
             Assert.True(fitted.center.magnitude < 1e-4f, fitted.center.ToString());
             Assert.Equal(30f, model.transform.eulerAngles.y, 3);
+        }
+
+        [Fact]
+        public void TargetWithoutRenderersKeepsItsRotationAndIsInBoundsByItsPosition()
+        {
+            BoxCollider block = Box(new Vector3(10f, 0f, 10f), new Vector3(10f, 4f, 10f));
+            var empty = new GameObject("empty");
+            empty.transform.position = new Vector3(12f, 0f, 10f);
+            empty.transform.rotation = Quaternion.Euler(0f, 30f, 0f);
+
+            Assert.True(block.IsInBounds(empty));
+            Assert.Equal(30f, empty.transform.eulerAngles.y, 3);
+            empty.transform.position = new Vector3(20f, 0f, 10f);
+            Assert.False(block.IsInBounds(empty));
         }
 
         [Fact]

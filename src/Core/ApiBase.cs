@@ -21,10 +21,9 @@ namespace Core
 
         protected async UniTask<TInput> Get<TInput>(string url, List<(string,object)> parameters, Dictionary<string, string> headers, Action<string> errorCallBack = null)
         {
-            // Aggregate throws on an empty list, so at least one parameter is required. Names and
-            // values are joined as they are, without URL escaping; ("id", 5) and ("page", 2) give
-            // "?id=5&page=2".
-            url += "?" + parameters.Select(x => x.Item1 + "=" + x.Item2.ToString()).Aggregate((x,y) => x + "&" + y);
+            // Aggregate throws on an empty list, so at least one parameter is required. Values are
+            // URL-escaped; ("id", 5) and ("name", "a b") give "?id=5&name=a%20b".
+            url += "?" + parameters.Select(x => x.Item1 + "=" + Uri.EscapeDataString(x.Item2.ToString())).Aggregate((x,y) => x + "&" + y);
             return await Get<TInput>(url, headers, errorCallBack);
         }
 
@@ -198,10 +197,9 @@ namespace Core
                 WithHeaders(unityWebRequest, headers);
                 await unityWebRequest.SendWebRequest();
                 
-                // Progress is computed from the chunk index before any check of the result, so it
-                // reads 0 after the first chunk and never reaches 1; for 3 chunks the reports are
-                // 0, 0.33 and 0.67.
-                float progress = (float)chunkIndex / totalChunks;
+                // Progress counts the chunk just sent, before any check of the result; for 3 chunks
+                // the reports are 0.33, 0.67 and 1.
+                float progress = (float)(chunkIndex + 1) / totalChunks;
                 progressUpdate?.Invoke(progress);
 
                 if(unityWebRequest.result == UnityWebRequest.Result.Success)

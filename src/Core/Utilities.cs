@@ -92,16 +92,17 @@ namespace Core
 
         /// <summary>
         /// True only when all eight corners of the target's box lie inside this box; a target
-        /// without a BoxCollider gets one added and keeps it.
+        /// without a BoxCollider gets one added and keeps it, and one without renderers is tested
+        /// by its position.
         /// </summary>
         public static bool IsInBounds(this BoxCollider box, GameObject target)
         {
             bool isInBounds = true;
             if (!target.TryGetComponent<BoxCollider>(out var otherHitbox))
             {
-                // This returns null when the target has no renderers, and the corner lookup then
-                // fails.
+                // This returns null when the target has no renderers, which leaves only its pivot.
                 otherHitbox = target.AddAndFitBoxCollider();
+                if (otherHitbox == null) return PointInOABB(target.transform.position, box);
             }
 
             Vector3[] edges = GetBoxColliderEdges(otherHitbox);
@@ -163,8 +164,15 @@ namespace Core
         public async static UniTask<GameObject> LoadModelFromUrlGLTFast(Transform parent, Belvevik.DTO.BuildingDto building, GLTFastDeferAgent gLTFastDeferAgent)
         {
             // A HEAD request checks the url is reachable before any GameObject is created.
-            var modelHead = UnityEngine.Networking.UnityWebRequest.Head(building.ModelUrl);
-            await modelHead.SendWebRequest();
+            using var modelHead = UnityEngine.Networking.UnityWebRequest.Head(building.ModelUrl);
+            try
+            {
+                await modelHead.SendWebRequest();
+            }
+            catch (System.Exception)
+            {
+                // Awaiting a failed request throws; its result is checked just below.
+            }
             if (modelHead.result != UnityEngine.Networking.UnityWebRequest.Result.Success)
             {
                 Debug.LogWarning($"model url not found {building.ModelUrl}");
@@ -291,9 +299,9 @@ namespace Core
                 }
             }
 
-            // The rotation is not restored on this path, so the target stays at identity rotation.
             if (!boundsInitialized)
             {
+                target.transform.rotation = originalRotation;
                 Debug.LogWarning("No MeshRenderer or SkinnedMeshRenderer found on target or its children.");
                 return null;
             }
