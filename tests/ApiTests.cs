@@ -190,6 +190,9 @@ namespace Tests
 
             Assert.Equal(4, Errors.Length);
             Assert.Equal(new[] { 1f }, progress);
+
+            Run(World.Constructions.SyncData(1));
+            Assert.Empty(World.Constructions.ConstructionsDto[1]);
         }
 
         [Fact]

@@ -39,7 +39,8 @@ namespace City.Construction
             {
                 ConstructionsDto[zoneId]?.Clear();
             }
-            var constructionsDto = await gameApi.GetConstructions(zoneId);
+            // A failed request gives no constructions, as a null answer for one block removes it.
+            var constructionsDto = await gameApi.GetConstructions(zoneId) ?? new List<ConstructionDto>();
             // Counts load in the background without being awaited, so BuildingsCount can still be
             // stale when the event fires.
             gameApi.GetBuildingsCount().ContinueWith(buildingsCount => BuildingsCount = buildingsCount).Forget();
