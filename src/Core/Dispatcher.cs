@@ -158,16 +158,7 @@ namespace Core
                 {
                     // A throwing callback faults the task, so the waiting caller gets the exception
                     // instead of blocking.
-                    try
-                    {
-                        var result = callback();
-
-                        resultTaskCompletionSource.SetResult(result);
-                    }
-                    catch (Exception exception)
-                    {
-                        resultTaskCompletionSource.SetException(exception);
-                    }
+                    Complete(resultTaskCompletionSource, () => callback());
                 });
 
                 // Task.Result blocks; calling this wrapper on the main thread deadlocks because
@@ -188,16 +179,7 @@ namespace Core
                 var resultTaskCompletionSource = new TaskCompletionSource<object>();
                 invokeActions.Enqueue(() =>
                 {
-                    try
-                    {
-                        var result = callback(arg1);
-
-                        resultTaskCompletionSource.SetResult(result);
-                    }
-                    catch (Exception exception)
-                    {
-                        resultTaskCompletionSource.SetException(exception);
-                    }
+                    Complete(resultTaskCompletionSource, () => callback(arg1));
                 });
 
                 return ConvertTo<TResult>(resultTaskCompletionSource.Task.Result);
@@ -214,16 +196,7 @@ namespace Core
                 var resultTaskCompletionSource = new TaskCompletionSource<object>();
                 invokeActions.Enqueue(() =>
                 {
-                    try
-                    {
-                        var result = callback(arg1, arg2);
-
-                        resultTaskCompletionSource.SetResult(result);
-                    }
-                    catch (Exception exception)
-                    {
-                        resultTaskCompletionSource.SetException(exception);
-                    }
+                    Complete(resultTaskCompletionSource, () => callback(arg1, arg2));
                 });
 
 
@@ -241,16 +214,7 @@ namespace Core
                 var resultTaskCompletionSource = new TaskCompletionSource<object>();
                 invokeActions.Enqueue(() =>
                 {
-                    try
-                    {
-                        var result = callback(arg1, arg2, arg3);
-
-                        resultTaskCompletionSource.SetResult(result);
-                    }
-                    catch (Exception exception)
-                    {
-                        resultTaskCompletionSource.SetException(exception);
-                    }
+                    Complete(resultTaskCompletionSource, () => callback(arg1, arg2, arg3));
                 });
 
 
@@ -268,16 +232,7 @@ namespace Core
                 var resultTaskCompletionSource = new TaskCompletionSource<object>();
                 invokeActions.Enqueue(() =>
                 {
-                    try
-                    {
-                        var result = callback(arg1, arg2, arg3, arg4);
-
-                        resultTaskCompletionSource.SetResult(result);
-                    }
-                    catch (Exception exception)
-                    {
-                        resultTaskCompletionSource.SetException(exception);
-                    }
+                    Complete(resultTaskCompletionSource, () => callback(arg1, arg2, arg3, arg4));
                 });
 
                 return ConvertTo<TResult>(resultTaskCompletionSource.Task.Result);
@@ -294,16 +249,7 @@ namespace Core
                 var resultTaskCompletionSource = new TaskCompletionSource<object>();
                 invokeActions.Enqueue(() =>
                 {
-                    try
-                    {
-                        var result = callback(arg1, arg2, arg3, arg4, arg5);
-
-                        resultTaskCompletionSource.SetResult(result);
-                    }
-                    catch (Exception exception)
-                    {
-                        resultTaskCompletionSource.SetException(exception);
-                    }
+                    Complete(resultTaskCompletionSource, () => callback(arg1, arg2, arg3, arg4, arg5));
                 });
 
 
@@ -321,16 +267,7 @@ namespace Core
                 var resultTaskCompletionSource = new TaskCompletionSource<object>();
                 invokeActions.Enqueue(() =>
                 {
-                    try
-                    {
-                        var result = callback(arg1, arg2, arg3, arg4, arg5, arg6);
-
-                        resultTaskCompletionSource.SetResult(result);
-                    }
-                    catch (Exception exception)
-                    {
-                        resultTaskCompletionSource.SetException(exception);
-                    }
+                    Complete(resultTaskCompletionSource, () => callback(arg1, arg2, arg3, arg4, arg5, arg6));
                 });
 
 
@@ -348,16 +285,7 @@ namespace Core
                 var resultTaskCompletionSource = new TaskCompletionSource<object>();
                 invokeActions.Enqueue(() =>
                 {
-                    try
-                    {
-                        var result = callback(arg1, arg2, arg3, arg4, arg5, arg6, arg7);
-
-                        resultTaskCompletionSource.SetResult(result);
-                    }
-                    catch (Exception exception)
-                    {
-                        resultTaskCompletionSource.SetException(exception);
-                    }
+                    Complete(resultTaskCompletionSource, () => callback(arg1, arg2, arg3, arg4, arg5, arg6, arg7));
                 });
 
 
@@ -375,15 +303,7 @@ namespace Core
                 var resultTaskCompletionSource = new TaskCompletionSource<object>();
                 invokeActions.Enqueue(() =>
                 {
-                    try
-                    {
-                        var result = callback(arg1, arg2, arg3, arg4, arg5, arg6, arg7, arg8);
-                        resultTaskCompletionSource.SetResult(result);
-                    }
-                    catch (Exception exception)
-                    {
-                        resultTaskCompletionSource.SetException(exception);
-                    }
+                    Complete(resultTaskCompletionSource, () => callback(arg1, arg2, arg3, arg4, arg5, arg6, arg7, arg8));
                 });
 
 
@@ -403,16 +323,7 @@ namespace Core
                 invokeActions.Enqueue(() =>
                 {
                     // A throwing callback faults the task, so the await resumes with the exception.
-                    try
-                    {
-                        var result = callback();
-
-                        resultTaskCompletionSource.SetResult(result);
-                    }
-                    catch (Exception exception)
-                    {
-                        resultTaskCompletionSource.SetException(exception);
-                    }
+                    Complete(resultTaskCompletionSource, () => callback());
                 });
 
                 // Without a synchronization context the continuation runs on whichever thread
@@ -431,16 +342,7 @@ namespace Core
                 var resultTaskCompletionSource = new TaskCompletionSource<object>();
                 invokeActions.Enqueue(() =>
                 {
-                    try
-                    {
-                        var result = callback(arg1);
-
-                        resultTaskCompletionSource.SetResult(result);
-                    }
-                    catch (Exception exception)
-                    {
-                        resultTaskCompletionSource.SetException(exception);
-                    }
+                    Complete(resultTaskCompletionSource, () => callback(arg1));
                 });
 
                 return ConvertTo<TResult>(await resultTaskCompletionSource.Task);
@@ -454,16 +356,7 @@ namespace Core
                 var resultTaskCompletionSource = new TaskCompletionSource<object>();
                 invokeActions.Enqueue(() =>
                 {
-                    try
-                    {
-                        var result = callback(arg1, arg2);
-
-                        resultTaskCompletionSource.SetResult(result);
-                    }
-                    catch (Exception exception)
-                    {
-                        resultTaskCompletionSource.SetException(exception);
-                    }
+                    Complete(resultTaskCompletionSource, () => callback(arg1, arg2));
                 });
 
                 return ConvertTo<TResult>(await resultTaskCompletionSource.Task);
@@ -477,16 +370,7 @@ namespace Core
                 var resultTaskCompletionSource = new TaskCompletionSource<object>();
                 invokeActions.Enqueue(() =>
                 {
-                    try
-                    {
-                        var result = callback(arg1, arg2, arg3);
-
-                        resultTaskCompletionSource.SetResult(result);
-                    }
-                    catch (Exception exception)
-                    {
-                        resultTaskCompletionSource.SetException(exception);
-                    }
+                    Complete(resultTaskCompletionSource, () => callback(arg1, arg2, arg3));
                 });
 
                 return ConvertTo<TResult>(await resultTaskCompletionSource.Task);
@@ -500,16 +384,7 @@ namespace Core
                 var resultTaskCompletionSource = new TaskCompletionSource<object>();
                 invokeActions.Enqueue(() =>
                 {
-                    try
-                    {
-                        var result = callback(arg1, arg2, arg3, arg4);
-
-                        resultTaskCompletionSource.SetResult(result);
-                    }
-                    catch (Exception exception)
-                    {
-                        resultTaskCompletionSource.SetException(exception);
-                    }
+                    Complete(resultTaskCompletionSource, () => callback(arg1, arg2, arg3, arg4));
                 });
 
                 return ConvertTo<TResult>(await resultTaskCompletionSource.Task);
@@ -523,16 +398,7 @@ namespace Core
                 var resultTaskCompletionSource = new TaskCompletionSource<object>();
                 invokeActions.Enqueue(() =>
                 {
-                    try
-                    {
-                        var result = callback(arg1, arg2, arg3, arg4, arg5);
-
-                        resultTaskCompletionSource.SetResult(result);
-                    }
-                    catch (Exception exception)
-                    {
-                        resultTaskCompletionSource.SetException(exception);
-                    }
+                    Complete(resultTaskCompletionSource, () => callback(arg1, arg2, arg3, arg4, arg5));
                 });
 
 
@@ -547,16 +413,7 @@ namespace Core
                 var resultTaskCompletionSource = new TaskCompletionSource<object>();
                 invokeActions.Enqueue(() =>
                 {
-                    try
-                    {
-                        var result = callback(arg1, arg2, arg3, arg4, arg5, arg6);
-
-                        resultTaskCompletionSource.SetResult(result);
-                    }
-                    catch (Exception exception)
-                    {
-                        resultTaskCompletionSource.SetException(exception);
-                    }
+                    Complete(resultTaskCompletionSource, () => callback(arg1, arg2, arg3, arg4, arg5, arg6));
                 });
 
 
@@ -571,16 +428,7 @@ namespace Core
                 var resultTaskCompletionSource = new TaskCompletionSource<object>();
                 invokeActions.Enqueue(() =>
                 {
-                    try
-                    {
-                        var result = callback(arg1, arg2, arg3, arg4, arg5, arg6, arg7);
-
-                        resultTaskCompletionSource.SetResult(result);
-                    }
-                    catch (Exception exception)
-                    {
-                        resultTaskCompletionSource.SetException(exception);
-                    }
+                    Complete(resultTaskCompletionSource, () => callback(arg1, arg2, arg3, arg4, arg5, arg6, arg7));
                 });
 
 
@@ -595,21 +443,30 @@ namespace Core
                 var resultTaskCompletionSource = new TaskCompletionSource<object>();
                 invokeActions.Enqueue(() =>
                 {
-                    try
-                    {
-                        var result = callback(arg1, arg2, arg3, arg4, arg5, arg6, arg7, arg8);
-
-                        resultTaskCompletionSource.SetResult(result);
-                    }
-                    catch (Exception exception)
-                    {
-                        resultTaskCompletionSource.SetException(exception);
-                    }
+                    Complete(resultTaskCompletionSource, () => callback(arg1, arg2, arg3, arg4, arg5, arg6, arg7, arg8));
                 });
 
 
                 return ConvertTo<TResult>(await resultTaskCompletionSource.Task);
             };
+        }
+
+        /// <summary>
+        /// Runs the callback and completes the task with its result, or faults it when the callback
+        /// throws, so the waiting or awaiting caller always resumes.
+        /// </summary>
+        private static void Complete(TaskCompletionSource<object> resultTaskCompletionSource, Func<object> callback)
+        {
+            try
+            {
+                var result = callback();
+
+                resultTaskCompletionSource.SetResult(result);
+            }
+            catch (Exception exception)
+            {
+                resultTaskCompletionSource.SetException(exception);
+            }
         }
 
         /// <summary>
