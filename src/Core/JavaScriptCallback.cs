@@ -171,9 +171,6 @@ namespace Core
         /// </summary>
         public string RegisterCallback<TResult>(Func<TResult> callback, bool oneTime = false)
         {
-            // This object is built but never read.
-            var JObj = new JavaScriptDTO();
-
             return RegisterCallback((uniqueId, json) =>
             {
                 var result = callback();
