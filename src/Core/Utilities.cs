@@ -72,8 +72,8 @@ namespace Core
         {
             var rotX = Quaternion.AngleAxis(euler.x, Vector3.right);
             var rotY = Quaternion.AngleAxis(-euler.y, Vector3.up);
-            var rot = Quaternion.AngleAxis(euler.z, Vector3.forward);
-            return rot * rotY * rotX;
+            var rotZ = Quaternion.AngleAxis(euler.z, Vector3.forward);
+            return rotZ * rotY * rotX;
         }
 
         /// <summary>
@@ -196,8 +196,8 @@ namespace Core
                 model.transform.rotation = Quaternion.Euler(building.Rotation.ToUnityVector3());
                 // The defer agent spreads the import over frames, so many models loading together
                 // do not stall one frame.
-                var LoadSucceed = await model.AddComponent<GLTFast.GltfAsset>().Load(building.ModelUrl, deferAgent: gLTFastDeferAgent.DeferAgent);
-                if (!LoadSucceed)
+                var loadSucceeded = await model.AddComponent<GLTFast.GltfAsset>().Load(building.ModelUrl, deferAgent: gLTFastDeferAgent.DeferAgent);
+                if (!loadSucceeded)
                 {
                     if (model != null)
                     {
