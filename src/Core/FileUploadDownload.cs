@@ -89,16 +89,16 @@ namespace Core
 
         public void UploadFileMultiple(string[] filter, Action<FileDetail[]> callback)
         {
-            string[] path = null;
+            string[] paths = null;
 
-            path = UnityFileBrowser.FileBrowser
+            paths = UnityFileBrowser.FileBrowser
                 .OpenFileBrowser("Select a glb model", string.Empty, filter);
 
 
 
             // A canceled or empty selection returns without invoking the callback.
-            if (path == null || path.Length == 0) return;
-            callback?.Invoke(path.Select(x => new FileDetail
+            if (paths == null || paths.Length == 0) return;
+            callback?.Invoke(paths.Select(x => new FileDetail
             {
                 Path = System.IO.Path.GetFileName(x),
                 Url = x
