@@ -45,13 +45,13 @@ namespace Api
             // Applies the same model path prefixing as GetConstruction to every construction in
             // the list; a null result, or a construction without buildings, is left unchanged.
             if (response == null) return response;
-            foreach (var x in response)
+            foreach (var construction in response)
             {
-                if (x.Buildings == null) continue;
-                foreach (var y in x.Buildings)
+                if (construction.Buildings == null) continue;
+                foreach (var building in construction.Buildings)
                 {
-                    if(y.ModelUrl == null) continue;
-                    y.ModelUrl = buildSettings.BaseUrl + "/" + y.ModelUrl;
+                    if(building.ModelUrl == null) continue;
+                    building.ModelUrl = buildSettings.BaseUrl + "/" + building.ModelUrl;
                 }
             } 
         
