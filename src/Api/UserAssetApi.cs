@@ -36,13 +36,13 @@ namespace Api
         {
             // Each id becomes its own blocksId pair, so three ids send three blocksId parameters.
             // An empty sequence sends none.
-            var requests = new List<(string, object)>();
-            foreach ( var block in blocksId)
+            var parameters = new List<(string, object)>();
+            foreach ( var blockId in blocksId)
             {
-                requests.Add(("blocksId", block));
+                parameters.Add(("blocksId", blockId));
             }
 
-            return await Get<List<UserAssetDto>>($"{this.apiUrl}/GetUserAssets", requests, this.belvevikToken.GetTokenHeader());
+            return await Get<List<UserAssetDto>>($"{this.apiUrl}/GetUserAssets", parameters, this.belvevikToken.GetTokenHeader());
         }
         
         /// <summary>
