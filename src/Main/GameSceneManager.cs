@@ -93,13 +93,13 @@ namespace Main
             await LoadOperation;
 
             // Takes the newest loaded scene as the one just loaded.
-            var lastSceneAt = SceneManager.GetSceneAt(SceneManager.loadedSceneCount - 1);
+            var lastScene = SceneManager.GetSceneAt(SceneManager.loadedSceneCount - 1);
 
             // Zone scenes are never made active, so objects created later stay in the city or
             // builder scene.
-            if (!lastSceneAt.name.Contains("Zone"))
+            if (!lastScene.name.Contains("Zone"))
             {
-                SceneManager.SetActiveScene(lastSceneAt);
+                SceneManager.SetActiveScene(lastScene);
             }
 
             AdditiveSceneLoaded?.Invoke(sceneName);
