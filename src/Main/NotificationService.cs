@@ -9,14 +9,14 @@ namespace Main
         [SerializeField]
         private Michsky.MUIP.NotificationManager warningNotificationManager;
 
-        private Ricimi.Popup currentSpinner;
+        private Ricimi.Popup currentPopup;
 
         /// <summary>
-        /// Shows the save warning; the currentSpinner guard only blocks while a popup is tracked.
+        /// Shows the save warning; the currentPopup guard only blocks while a popup is tracked.
         /// </summary>
         public void Open()
         {
-            if (currentSpinner != null)
+            if (currentPopup != null)
             {
                 return;
             }
@@ -33,12 +33,12 @@ namespace Main
 
         public void Close()
         {
-            if (currentSpinner != null)
+            if (currentPopup != null)
             {
-                currentSpinner.Close();
+                currentPopup.Close();
             }
 
-            currentSpinner = null;
+            currentPopup = null;
         }
     }
 }
