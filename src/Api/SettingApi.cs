@@ -17,8 +17,7 @@ namespace Api
         /// </summary>
         public async UniTask GetSettings()
         {
-            var response = await Get<SettingDto[]>($"{apiUrl}/GetSettings");
-            settings = response;
+            settings = await Get<SettingDto[]>($"{apiUrl}/GetSettings");
         }
 
         public T GetSetting<T>(string type, string key, T defaultValue)

@@ -33,9 +33,7 @@ namespace Services.UI
                 ++frames;
 
                 float fps = accumulated / frames;
-                string newText = string.Format("{0:F2} FPS", fps);
-
-                textFpsCounter.text = newText;
+                textFpsCounter.text = string.Format("{0:F2} FPS", fps);
                 accumulated = 0f;
                 frames = 0;
             }
