@@ -155,18 +155,18 @@ namespace Builder
             // Transparent background so previews show only the model.
             RuntimePreviewGenerator.BackgroundColor = new Color(0, 0, 0, 0);
 
-            foreach (BuilderModelPack buildingModel in builderModels)
+            foreach (BuilderModelPack buildingModelPack in builderModels)
             {
                 ViewBox viewBox = Instantiate(viewBoxPrefab, botPanel.transform);
                 viewBox.OnSelectionChanged.AddListener(ModelSelected);
                 viewBox.gameObject.SetActive(false);
-                tabs.AddTab(buildingModel.PackageName, viewBox.transform.gameObject);
+                tabs.AddTab(buildingModelPack.PackageName, viewBox.transform.gameObject);
 
-                foreach (BuilderModel model in buildingModel.Models)
+                foreach (BuilderModel model in buildingModelPack.Models)
                 {
                     // A temporary copy is rendered for the thumbnail, then destroyed.
                     GameObject modelObject = Instantiate(model.Model);
-                    viewBox.AddItem(model.Id, buildingModel.PackageId, model.Model, false, TakeImageFromObject(modelObject.transform));
+                    viewBox.AddItem(model.Id, buildingModelPack.PackageId, model.Model, false, TakeImageFromObject(modelObject.transform));
                     GameObject.Destroy(modelObject);
                 }
             }
@@ -382,9 +382,9 @@ namespace Builder
 
             // Every "must-upload" entry holds the one picked file (copies included) and gets the
             // new id; the upload then replaces all files for this block.
-            bool uploadDidntDone = Models.Any(x => x.ModelUniqueId == "must-upload");
-            if (uploadDidntDone) uploadDidntDone = !await UploadFile();
-            if (uploadDidntDone)
+            bool uploadNotDone = Models.Any(x => x.ModelUniqueId == "must-upload");
+            if (uploadNotDone) uploadNotDone = !await UploadFile();
+            if (uploadNotDone)
             {
                 isSaving = false;
                 MessageBox.Instance.Show("cannot upload your file due some problem, try again latter", 5);
@@ -427,10 +427,10 @@ namespace Builder
 
             // The setting is in KB, and 1000 bytes count as a KB; the default 5000 is shown as 5
             // MB.
-            int fileSizeMb = setting.GetSetting<int>("UserAsset", "TotalModelSize", 5000);
-            if (filePickAndLoad.ModelBytes.Length / 1000 > fileSizeMb)
+            int maxFileSizeKb = setting.GetSetting<int>("UserAsset", "TotalModelSize", 5000);
+            if (filePickAndLoad.ModelBytes.Length / 1000 > maxFileSizeKb)
             {
-                MessageBox.Instance.Show($"file size limit is {fileSizeMb / 1000} MB", 5);
+                MessageBox.Instance.Show($"file size limit is {maxFileSizeKb / 1000} MB", 5);
                 return false;
             }
 
