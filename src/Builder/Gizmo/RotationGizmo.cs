@@ -110,7 +110,7 @@ namespace Builder.Gizmo
                 }
             }
             // Saved so a rotation that breaks bounds can be undone as a whole.
-            Quaternion lock_rotation = Target.transform.rotation;
+            Quaternion lastRotation = Target.transform.rotation;
 
             if (XAxis == true)
             {
@@ -129,7 +129,7 @@ namespace Builder.Gizmo
             Target.transform.localRotation = Quaternion.Euler(_gizmoPlacement.RoundVector3(new Vector3(Target.transform.localRotation.eulerAngles.x, Target.transform.localRotation.eulerAngles.y, Target.transform.localRotation.eulerAngles.z)));
             if (_gizmoPlacement.IsTargetInBounds() == false)
             {
-                Target.transform.rotation = lock_rotation;
+                Target.transform.rotation = lastRotation;
             }
             _gizmoPlacement.CheckIfTargetIsOutside();
             _gizmoManager.FillTransformPanel();

@@ -133,7 +133,7 @@ namespace Builder.Gizmo
                 }
             }
             
-            Vector3 lock_scale = Target.transform.localScale;
+            Vector3 lastScale = Target.transform.localScale;
 
             float result = isUpDownRotationMouse == true ? direction * _mouseDelta.x : direction * _mouseDelta.y;
             // Worked number: a delta of 4, Speed 2.5 and a 0.02 s step add 0.2 on each enabled
@@ -142,7 +142,7 @@ namespace Builder.Gizmo
             Target.transform.localScale = _gizmoPlacement.RoundVector3(new Vector3(CheckScale(Target.transform.localScale.x), CheckScale(Target.transform.localScale.y), CheckScale(Target.transform.localScale.z)));
             if (_gizmoPlacement.IsTargetInBounds() == false)
             {
-                Target.transform.localScale = lock_scale;
+                Target.transform.localScale = lastScale;
             }
             _gizmoPlacement.CheckIfTargetIsOutside();
             _gizmoManager.FillTransformPanel();
