@@ -25,7 +25,7 @@ namespace Builder.Gizmo
         public float MaxScale = 100f;
         public float MinScale = -100f;
 
-        private Vector3 _rotationVector;
+        private Vector3 _scaleAxes;
         private MouseHover _mouseHover;
         private GizmoPlacement _gizmoPlacement;
         private GizmoManager _gizmoManager;
@@ -66,15 +66,15 @@ namespace Builder.Gizmo
             // effect.
             if (XAxis == true)
             {
-                _rotationVector += Vector3.right;
+                _scaleAxes += Vector3.right;
             }
             if (YAxis == true)
             {
-                _rotationVector += Vector3.up;
+                _scaleAxes += Vector3.up;
             }
             if (ZAxis == true)
             {
-                _rotationVector += Vector3.forward;
+                _scaleAxes += Vector3.forward;
             }
         }
 
@@ -138,7 +138,7 @@ namespace Builder.Gizmo
             float result = isUpDownRotationMouse == true ? direction * _mouseDelta.x : direction * _mouseDelta.y;
             // Worked number: a delta of 4, Speed 2.5 and a 0.02 s step add 0.2 on each enabled
             // axis.
-            Target.transform.localScale = _startScale + result * _rotationVector * Time.fixedDeltaTime * Speed;
+            Target.transform.localScale = _startScale + result * _scaleAxes * Time.fixedDeltaTime * Speed;
             Target.transform.localScale = _gizmoPlacement.RoundVector3(new Vector3(CheckScale(Target.transform.localScale.x), CheckScale(Target.transform.localScale.y), CheckScale(Target.transform.localScale.z)));
             if (_gizmoPlacement.IsTargetInBounds() == false)
             {
