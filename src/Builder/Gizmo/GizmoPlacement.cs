@@ -126,10 +126,10 @@ namespace Builder.Gizmo
 			return CheckCollideWithBounds(TargetCollider.bounds.center, TargetCollider.bounds.extents, transform.rotation, "BuilderSelectedModelCollider");
 		}
 
-		public bool CheckCollideWithBounds(Vector3 position, Vector3 extend, Quaternion rotation, string layerName)
+		public bool CheckCollideWithBounds(Vector3 position, Vector3 extents, Quaternion rotation, string layerName)
 		{
 			// The layer is turned into a single-bit mask, so only that one layer is tested.
-			return Physics.CheckBox(position, extend, rotation, 1 << LayerMask.NameToLayer(layerName));
+			return Physics.CheckBox(position, extents, rotation, 1 << LayerMask.NameToLayer(layerName));
 		}
 
 		public void CheckIfTargetIsOutside()
