@@ -117,8 +117,7 @@ namespace Builder.Gizmo
 		{
 			// Points outside the block box are pulled to its nearest surface point; inside points
 			// are returned unchanged.
-			var fixedPos = BlockCollider?.ClosestPoint(position) ?? position;
-			return fixedPos;
+			return BlockCollider?.ClosestPoint(position) ?? position;
 		}
 
 		public bool CheckTargetCollideWithBounds()
