@@ -91,10 +91,10 @@ namespace Player
         /// Turns the whole controller around world Y only; pitch and roll are reset to zero each
         /// call.
         /// </summary>
-        public void RotateCamera(float angel)
+        public void RotateCamera(float angle)
         {
             characterController.transform.rotation =
-                Quaternion.Euler(0, characterController.transform.rotation.eulerAngles.y + angel *
+                Quaternion.Euler(0, characterController.transform.rotation.eulerAngles.y + angle *
                                     rotationSpeed * Time.deltaTime, 0);
         }
         /// <summary>
