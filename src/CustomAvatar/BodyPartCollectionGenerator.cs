@@ -40,7 +40,7 @@
                             new Rect(0, 0, bodyPart.Textures[i].width, bodyPart.Textures[i].height), new Vector2(.5f, .5f),
                             100f);
                         item.ItemIndex = i;
-                        item.BodyPartPack = bodyPart;
+                        item.BodyPart = bodyPart;
 
                         // UserAvatarDto must not be null here. The saved index is matched against
                         // the texture index to preselect the option.

@@ -8,7 +8,7 @@
     {
         [field: SerializeField] public Toggle Toggle { get; private set; }
         [field: SerializeField] public Image Image { get; private set; }
-        public BodyPart BodyPartPack { get; set; }
+        public BodyPart BodyPart { get; set; }
         public int ItemIndex { get; set; }
 
         private void Start()
@@ -20,7 +20,7 @@
                     // Sends the part Id and option index to the nearest IBodyPartHandler above
                     // this item.
                     ExecuteEvents.ExecuteHierarchy<IBodyPartHandler>(this.gameObject, null,
-                        (x, y) => x.OnBodyPartChanged(this.BodyPartPack.Id, this.ItemIndex));
+                        (x, y) => x.OnBodyPartChanged(this.BodyPart.Id, this.ItemIndex));
                 }
             });
         }
