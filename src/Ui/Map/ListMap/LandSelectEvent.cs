@@ -15,11 +15,11 @@ namespace Ui.Map.ListMap
     public class LandSelectEvent : MonoBehaviour
     {
         private Toggle toggle;
-        private LandItem landListItem;
+        private LandItem landItem;
         private void Start()
         {
             toggle = GetComponent<Toggle>();
-            landListItem = GetComponent<LandItem>();
+            landItem = GetComponent<LandItem>();
             toggle?.onValueChanged.AddListener(OnToggleValueChanged);
         }
 
@@ -31,7 +31,7 @@ namespace Ui.Map.ListMap
             if (value)
             {
                 // Reaches the nearest ILandSelectHandler on this object or its ancestors.
-                ExecuteEvents.ExecuteHierarchy<ILandSelectHandler>(gameObject, null, (x, y) => x.OnLandSelect(landListItem.BlockDto));
+                ExecuteEvents.ExecuteHierarchy<ILandSelectHandler>(gameObject, null, (x, y) => x.OnLandSelect(landItem.BlockDto));
             }
         }
     }
