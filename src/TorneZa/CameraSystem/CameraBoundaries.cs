@@ -10,7 +10,7 @@ namespace TorneZa.CameraSystem
         [SerializeField] private Vector3 minBounds;
         [SerializeField] private Vector3 maxBounds;
 
-        private const float EXTRA_BOUNDRY = 1.3f;
+        private const float EXTRA_BOUNDARY = 1.3f;
 
         private bool isInited;
 
@@ -19,20 +19,20 @@ namespace TorneZa.CameraSystem
             transform.position = startPos;
             Vector3 size = boxCollider.size;
             Vector3 scale = boxCollider.transform.parent.localScale;
-            Vector3 boundries = Vector3.zero;
-            boundries.x = size.x * scale.x;
-            boundries.y = size.y * scale.y;
-            boundries.z = size.z * scale.z;
+            Vector3 boundaries = Vector3.zero;
+            boundaries.x = size.x * scale.x;
+            boundaries.y = size.y * scale.y;
+            boundaries.z = size.z * scale.z;
             
             // Widens the box by 30%, e.g. a collider of size 10 under parent scale 2 gives a
             // half-extent of 20 * 1.3 = 26.
-            boundries *= EXTRA_BOUNDRY;
+            boundaries *= EXTRA_BOUNDARY;
             
-            minBounds = startPos - boundries;
+            minBounds = startPos - boundaries;
             // Floor is fixed at height 1 whatever the start position, so the camera never drops
             // below it.
             minBounds.y = 1f;
-            maxBounds = startPos + boundries;
+            maxBounds = startPos + boundaries;
 
             isInited = true;
         }
