@@ -62,7 +62,7 @@ namespace TorneZa.UI {
             this.selecedIcon.gameObject.SetActive(isSelected);
         }
 
-        public void HideSlected() {
+        public void HideSelected() {
             this.selecedIcon.gameObject.SetActive(false);
         }
 

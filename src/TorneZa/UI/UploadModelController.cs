@@ -41,7 +41,7 @@ namespace TorneZa.UI
         /// </summary>
         public void Hide()
         {
-            packBtn.HideSlected();
+            packBtn.HideSelected();
             ShowAnimation(false);
             packBtn.SetSelected(false);
             packBtn.HandleSelect();
