@@ -176,13 +176,13 @@ namespace TorneZa.ObjectSelection
         {
             if (selectedObject)
             {
-                BuildableObject objectToRepositioning = selectedObject;
+                BuildableObject objectToReposition = selectedObject;
                 Deselect();
                 // Colliders are restored before the object is handed back to placement so it
                 // behaves like a fresh object.
-                objectToRepositioning.RestoreOriginalColliders();
+                objectToReposition.RestoreOriginalColliders();
                 isPlacingExistingObject.SetValue(true);
-                placeObjectEvent.Raise(objectToRepositioning);
+                placeObjectEvent.Raise(objectToReposition);
             }
         }
 
