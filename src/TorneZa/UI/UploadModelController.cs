@@ -28,9 +28,9 @@ namespace TorneZa.UI
             });
         }
 
-        private void ShowAnimation(bool isTrue)
+        private void ShowAnimation(bool show)
         {
-            Vector3 value = isTrue ? Vector3.one : Vector3.zero;
+            Vector3 value = show ? Vector3.one : Vector3.zero;
             buttonHolder.DOScale(value, 0.25f);
             packBtn.HandleSelect();
         }
