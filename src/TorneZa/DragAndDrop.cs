@@ -177,8 +177,7 @@ namespace TorneZa
                     return;
                 }
                 
-                Vector3 vector3 = spawnedObject.GetSnapPositionOffset();
-                spawnedObject.transform.position += vector3;
+                spawnedObject.transform.position += spawnedObject.GetSnapPositionOffset();
             }
         }
         

@@ -129,13 +129,11 @@ namespace TorneZa
 
                             // The loaded entry keeps its existing UniqueId, so it already counts
                             // as uploaded and a save will not upload it again.
-                            string modelUniqueId = buildingDto.ModelUniqueId;
-                            
                             UserAssetDto userAssetDto = new UserAssetDto()
                             {
                                 AssetType = AssetTypesDto.Model,
                                 BlockId = torneZaData.EditingBlockDto.Id,
-                                UniqueId = modelUniqueId
+                                UniqueId = buildingDto.ModelUniqueId
                             };
                             
                             objectsInScene.AddUploadedModel(buildableObject, modelFromRemote, userAssetDto );
