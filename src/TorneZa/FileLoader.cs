@@ -40,14 +40,14 @@ namespace TorneZa {
                 return;
             }
 
-            await LoadModelFromUrlGLTFast(fileDetail);
+            await LoadModelFromFileGLTFast(fileDetail);
         }
 
         /// <summary>
         /// Replaces any previous preview. The loading popup stays up until the whole setup below
         /// has finished.
         /// </summary>
-        async UniTask LoadModelFromUrlGLTFast(FileUploadDownload.FileDetail fileDetail) {
+        async UniTask LoadModelFromFileGLTFast(FileUploadDownload.FileDetail fileDetail) {
             if (Model != null) {
                 Destroy(Model);
             }

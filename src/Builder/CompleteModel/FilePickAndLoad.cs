@@ -56,13 +56,13 @@ namespace Builder.CompleteModel
                 Destroy(t.gameObject);
                 SceneManagement.Instance.BuilderUI.Delete(t.gameObject);
             }
-            LoadModelFromUrlGLTFast(file);
+            LoadModelFromFileGLTFast(file);
         }
         /// <summary>
         /// The placement steps run even if parsing fails, so an empty "UploadedModel" object can
         /// still be added.
         /// </summary>
-        private async void LoadModelFromUrlGLTFast(Core.FileUploadDownload.FileDetail fileDetail)
+        private async void LoadModelFromFileGLTFast(Core.FileUploadDownload.FileDetail fileDetail)
         {
             Model = new GameObject("UploadedModel");
             var gltf = new GltfImport();
