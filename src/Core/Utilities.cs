@@ -105,8 +105,8 @@ namespace Core
                 if (otherHitbox == null) return PointInOABB(target.transform.position, box);
             }
 
-            Vector3[] edges = GetBoxColliderEdges(otherHitbox);
-            foreach (var point in edges)
+            Vector3[] corners = GetBoxColliderCorners(otherHitbox);
+            foreach (var point in corners)
             {
                 isInBounds &= PointInOABB(point, box);
             }
@@ -117,23 +117,23 @@ namespace Core
         /// Returns the eight world-space corners, so rotation and scale of the box's transform are
         /// taken into account.
         /// </summary>
-        public static Vector3[] GetBoxColliderEdges(BoxCollider box)
+        public static Vector3[] GetBoxColliderCorners(BoxCollider box)
         {
             Vector3 center = box.center;
             Vector3 size = box.size * 0.5f;
 
             // Get the 8 corners in world space
-            Vector3 edge1 = box.transform.TransformPoint(center + new Vector3(size.x, size.y, size.z));
-            Vector3 edge2 = box.transform.TransformPoint(center + new Vector3(size.x, size.y, -size.z));
-            Vector3 edge3 = box.transform.TransformPoint(center + new Vector3(size.x, -size.y, size.z));
-            Vector3 edge4 = box.transform.TransformPoint(center + new Vector3(size.x, -size.y, -size.z));
-            Vector3 edge5 = box.transform.TransformPoint(center + new Vector3(-size.x, size.y, size.z));
-            Vector3 edge6 = box.transform.TransformPoint(center + new Vector3(-size.x, size.y, -size.z));
-            Vector3 edge7 = box.transform.TransformPoint(center + new Vector3(-size.x, -size.y, size.z));
-            Vector3 edge8 = box.transform.TransformPoint(center + new Vector3(-size.x, -size.y, -size.z));
+            Vector3 corner1 = box.transform.TransformPoint(center + new Vector3(size.x, size.y, size.z));
+            Vector3 corner2 = box.transform.TransformPoint(center + new Vector3(size.x, size.y, -size.z));
+            Vector3 corner3 = box.transform.TransformPoint(center + new Vector3(size.x, -size.y, size.z));
+            Vector3 corner4 = box.transform.TransformPoint(center + new Vector3(size.x, -size.y, -size.z));
+            Vector3 corner5 = box.transform.TransformPoint(center + new Vector3(-size.x, size.y, size.z));
+            Vector3 corner6 = box.transform.TransformPoint(center + new Vector3(-size.x, size.y, -size.z));
+            Vector3 corner7 = box.transform.TransformPoint(center + new Vector3(-size.x, -size.y, size.z));
+            Vector3 corner8 = box.transform.TransformPoint(center + new Vector3(-size.x, -size.y, -size.z));
             return new Vector3[]
             {
-                edge1, edge2, edge3, edge4, edge5, edge6, edge7, edge8,
+                corner1, corner2, corner3, corner4, corner5, corner6, corner7, corner8,
             };
         }
 
